@@ -93,7 +93,7 @@ public class LocalizationManager : MonoBehaviour
         // Index 0 must hold the Greek flag and index 1 the English one, so a non-empty array needs
         // at least two icons and btnChangeLanguage must be set.
         if (flagIcons.Length != 0) btnChangeLanguage.image.sprite = SelectedLanguage == EnumsHolder.Language.GREEK ? flagIcons[0] : flagIcons[1];
-        EventHolder.OnLanguageChanged?.Invoke();
+        Eventer.OnLanguageChanged?.Invoke();
     }
 
     public void SetManualLanguage(EnumsHolder.Language lang)
@@ -112,7 +112,7 @@ public class LocalizationManager : MonoBehaviour
         // LoadManualLanguage and GetSavedLanguage read this "langNow" key back, so the codes here
         // must match their switches.
         PlayerPrefs.SetString("langNow", langNow);
-        EventHolder.OnLanguageChanged?.Invoke();
+        Eventer.OnLanguageChanged?.Invoke();
     }
     public void LoadManualLanguage()
     {
@@ -129,7 +129,7 @@ public class LocalizationManager : MonoBehaviour
                 "de" => Language.GERMAN,
                 _ => EnumsHolder.Language.GREEK
             };
-            EventHolder.OnLanguageChanged?.Invoke();
+            Eventer.OnLanguageChanged?.Invoke();
         }
         else
         {

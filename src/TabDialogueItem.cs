@@ -92,13 +92,13 @@ public class TabDialogueItem : MonoBehaviour
 	private void OnEnable()
 	{
 		Eventer.OnDialogueNodeSelected += OnDialogueNodeSelected;
-		EventHolder.OnLanguageChanged += GetAlphabet;
+		Eventer.OnLanguageChanged += GetAlphabet;
 	}
 
 	private void OnDisable()
 	{
 		Eventer.OnDialogueNodeSelected -= OnDialogueNodeSelected;
-		EventHolder.OnLanguageChanged -= GetAlphabet;
+		Eventer.OnLanguageChanged -= GetAlphabet;
 	}
 
 	private void GetAlphabet()

@@ -290,10 +290,10 @@ public class ToolDialogueCreation : MonoBehaviour
 
         ToolEvents.OnReturnToMenu += ResetData;
         ToolEvents.OnAtakaEdit += EditAtaka;
-        ToolEvents.OnScenarioSaved += OnScenarioSaved;
-        EventHolder.OnLanguageChanged += OnLanguageChanged;
+        Eventer.OnScenarioSaved += OnScenarioSaved;
+        Eventer.OnLanguageChanged += OnLanguageChanged;
 
-        ToolEvents.OnDialogueNodeSelected += OnDialogueNodeSelected;
+        Eventer.OnDialogueNodeSelected += OnDialogueNodeSelected;
         ToolEvents.OnAtakaNodeStartSelected += OnAtakaNodeStartSelected;
 
         for (int i = 0; i < inputNames.Count; i++)
@@ -346,7 +346,7 @@ public class ToolDialogueCreation : MonoBehaviour
         // starts from the main path's phrase list.
         if (currentDialogueNodeIndex > 0 && tabsItems.Count > 1)
         {
-            ToolEvents.OnDialogueNodeSelected?.Invoke(tabsItems[0].dialogueNode);
+            Eventer.OnDialogueNodeSelected?.Invoke(tabsItems[0].dialogueNode);
         }
 
         // A branch needs at least one shared phrase before its split point, so fewer than two
@@ -409,7 +409,7 @@ public class ToolDialogueCreation : MonoBehaviour
         commonAtakas.ForEach(b => { b.AddNodeID(currentDialogueNodeIndex); });
 
         // Go to new created Node
-        ToolEvents.OnDialogueNodeSelected?.Invoke(node);
+        Eventer.OnDialogueNodeSelected?.Invoke(node);
 
         // Scroll only when the new node landed at the end of the list. The delay gives the layout
         // time to rebuild before the scroll position is set.
@@ -459,7 +459,7 @@ public class ToolDialogueCreation : MonoBehaviour
         }
 
         currentDialogueNodeIndex = 0;
-        ToolEvents.OnDialogueNodeSelected?.Invoke(currentDialogue.nodes[0]);
+        Eventer.OnDialogueNodeSelected?.Invoke(currentDialogue.nodes[0]);
     }
 
     void DeleteNode()
@@ -509,7 +509,7 @@ public class ToolDialogueCreation : MonoBehaviour
 
         if (currentDialogue.nodes.Count > 0)
         {
-            ToolEvents.OnDialogueNodeSelected?.Invoke(currentDialogue.nodes[0]);
+            Eventer.OnDialogueNodeSelected?.Invoke(currentDialogue.nodes[0]);
         }
     }
 

@@ -34,7 +34,7 @@ public class ToolPrepareLoadScenario : MonoBehaviour
         // Subscribed in Start and removed in OnDisable, so re-enabling the object does not
         // subscribe again.
         Eventer.OnScenarioFileLoaded += LoadScenarioJson;
-        EventHolder.OnLanguageChanged += OnLanguageChanged;
+        Eventer.OnLanguageChanged += OnLanguageChanged;
         // Called once directly so templates show before any language change event.
         OnLanguageChanged();
     }
@@ -42,7 +42,7 @@ public class ToolPrepareLoadScenario : MonoBehaviour
     private void OnDisable()
     {
         Eventer.OnScenarioFileLoaded -= LoadScenarioJson;
-        EventHolder.OnLanguageChanged -= OnLanguageChanged;
+        Eventer.OnLanguageChanged -= OnLanguageChanged;
     }
 
     void OnLanguageChanged()

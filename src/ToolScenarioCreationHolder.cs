@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using Crosstales;
+using Crosstales.FB;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -52,11 +54,13 @@ public class ToolScenarioCreationHolder : MonoBehaviour
         characterList = characterList.OrderBy(ch => ch.characterData.ID).ToList<Character>();
 
         Eventer.OnDataReset += ResetData;
+        ToolEvents.OnReturnToMenu += OnReturnToMenu;
     }
 
     void OnDestroy()
     {
         Eventer.OnDataReset -= ResetData;
+        ToolEvents.OnReturnToMenu -= OnReturnToMenu;
     }
 
     #region Ataka Related
@@ -309,6 +313,15 @@ public class ToolScenarioCreationHolder : MonoBehaviour
     public void SaveScenarioLocally()
     {
         isFileDialogueOpened = true;
+        FileBrowser.Instance.OnSaveFileComplete += OnSaveFileComplete;
+        FileBrowser.Instance.SaveFileAsync("Save Dialogue", PlayerPrefs.GetString("path"), scenarioOnCreation.scenarioID, "json");
+    }
+
+    private void OnSaveFileComplete(bool selected, string file)
+    {
+        FileBrowser.Instance.OnSaveFileComplete -= OnSaveFileComplete;
+        if (selected) OnSuccessPickPath(new[] { file });
+        else OnCancelSave();
     }
 
     private void OnSuccessPickPath(string[] paths)
@@ -353,6 +366,26 @@ public class ToolScenarioCreationHolder : MonoBehaviour
     #region Load
     public void LoadScenarioLocally()
     {
+        isFileDialogueOpened = true;
+        FileBrowser.Instance.OnOpenFilesComplete += OnOpenFilesComplete;
+        FileBrowser.Instance.OpenFilesAsync("Open Dialogue", PlayerPrefs.GetString("path"), "", false, "json");
+    }
+
+    private void OnOpenFilesComplete(bool selected, string singleFile, string[] files)
+    {
+        FileBrowser.Instance.OnOpenFilesComplete -= OnOpenFilesComplete;
+        isFileDialogueOpened = false;
+        if (!selected) return;
+        try
+        {
+            Scenario scenario = JsonUtility.FromJson<Scenario>(FileBrowser.Instance.CurrentOpenSingleFileData.CTToString());
+            // As in the tool's loader, JSON without a scenarioID is ignored.
+            if (scenario != null && !scenario.scenarioID.IsNull()) ToolEvents.OnScenarioLoadEdit?.Invoke(scenario);
+        }
+        catch (System.ArgumentException)
+        {
+            ToolWarningPanel.Instance.ShowError(LocalizationManager.Instance.GetWarningText(Warnings.JsonError.ToString()));
+        }
     }
     #endregion
 

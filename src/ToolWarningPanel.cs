@@ -83,7 +83,7 @@ public class ToolWarningPanel : MonoBehaviour
     /// </summary>
 
 
-    public void ShowError(string msg, UnityAction del, UnityAction cancel, UnityAction close)
+    public void ShowError(string msg, UnityAction del, UnityAction cancel, UnityAction close = null)
     {
         // Put the message in the error text field.
         textError.text = msg;

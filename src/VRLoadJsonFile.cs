@@ -2,6 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using Crosstales;
+using Crosstales.FB;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -68,6 +70,7 @@ public class VRLoadJsonFile : MonoBehaviour
     void Start()
     {
         warningMissingScenarios.SetActive(false); // ensure message doesn't show
+        ToolEvents.OnReturnToMenu += OnReturnToMenu;
 
         // Populates the scene selection gallery.
         string iScenarioPath = Path.GetFullPath(Application.dataPath + "/../[### Scenarios ###]/");
@@ -148,8 +151,18 @@ public class VRLoadJsonFile : MonoBehaviour
 
         _path = string.IsNullOrWhiteSpace(_path) ? "C:\\Users" : _path;
 
+        FileBrowser.Instance.OnOpenFilesComplete += OnLoadDialogComplete;
+        FileBrowser.Instance.OpenFilesAsync("Load Scenario", _path, "", false, "json");
+
         isFileDialogueOpened = false;
         yield break;
+    }
+
+    void OnLoadDialogComplete(bool selected, string singleFile, string[] files)
+    {
+        FileBrowser.Instance.OnOpenFilesComplete -= OnLoadDialogComplete;
+        if (selected) LoadScenarioJson(FileBrowser.Instance.CurrentOpenSingleFileData.CTToString());
+        else OnCancelLoad();
     }
 
     /// <summary>

@@ -30,7 +30,7 @@ namespace Tool
             rectText = this.textNodeID.GetComponent<RectTransform>();
             Eventer.OnDialogueNodeSelected += OnDialogueNodeSelected;
             Eventer.OnDataReset += OnDataReset;
-            EventHolder.OnLanguageChanged += GetAlphabet;
+            Eventer.OnLanguageChanged += GetAlphabet;
             OnDataReset();
             GetAlphabet();
         }
@@ -42,7 +42,7 @@ namespace Tool
         {
             Eventer.OnDialogueNodeSelected -= OnDialogueNodeSelected;
             Eventer.OnDataReset -= OnDataReset;
-            EventHolder.OnLanguageChanged -= GetAlphabet;
+            Eventer.OnLanguageChanged -= GetAlphabet;
         }
 
 

@@ -111,7 +111,7 @@ namespace Tool
 
             Eventer.OnDialogueNodeSelected += OnDialogueNodeSelected;
             Eventer.OnScenarioLoaded += OnScenarioLoaded;
-            EventHolder.OnLanguageChanged += OnLanguageChanged;
+            Eventer.OnLanguageChanged += OnLanguageChanged;
             Eventer.OnHomeReturn += OnHomeReturn;
 
             FileBrowser.Instance.OnSaveFileComplete += OnSaveFileComplete;
@@ -180,7 +180,7 @@ namespace Tool
             Eventer.OnAtakaForNewNodeSelected -= OnAtakaNodeStartSelected;
             Eventer.OnDialogueNodeSelected -= OnDialogueNodeSelected;
             Eventer.OnScenarioLoaded -= OnScenarioLoaded;
-            EventHolder.OnLanguageChanged -= OnLanguageChanged;
+            Eventer.OnLanguageChanged -= OnLanguageChanged;
             Eventer.OnHomeReturn -= OnHomeReturn;
 
             FileBrowser.Instance.OnSaveFileComplete -= OnSaveFileComplete;
@@ -234,6 +234,7 @@ namespace Tool
 
         private void OnAtakaPlayText(jAtaka _ataka)
         {
+            PlayPreviewAtaka(_ataka);
         }
 
         private void OnAtakaDelete(jAtaka _ataka)

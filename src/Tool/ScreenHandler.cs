@@ -1,7 +1,6 @@
 using Ixlavio.Variables;
 using System.Collections.Generic;
 using System.Linq;
-using Tool.Eventing;
 using UnityEngine;
 
 

@@ -1,4 +1,3 @@
-using Tool.Eventing;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -40,7 +40,7 @@ namespace Tool
             videoplayer.loopPointReached += Videoplayer_loopPointReached;
 
             SetupVideoSource();
-            EventHolder.OnLanguageChanged += OnLanguageChanged;
+            Eventer.OnLanguageChanged += OnLanguageChanged;
         }
 
         private void PlayVideo()
@@ -130,12 +130,12 @@ namespace Tool
                 videoplayer.source = VideoSource.Url;
                 // Changing the source while a video is loaded resets the player, so the new
                 // language needs a fresh Play.
-                videoplayer.url = (LocalizationManager.Instance.SelectedLanguage == LanguageType.GREEK) ? urlGreek : urlEnglish;
+                videoplayer.url = (LocalizationManager.Instance.SelectedLanguage == EnumsHolder.Language.GREEK) ? urlGreek : urlEnglish;
             }
             else
             {
                 videoplayer.source = VideoSource.VideoClip;
-                videoplayer.clip = (LocalizationManager.Instance.SelectedLanguage == LanguageType.GREEK) ? clipGREEK : clipENGLISH;
+                videoplayer.clip = (LocalizationManager.Instance.SelectedLanguage == EnumsHolder.Language.GREEK) ? clipGREEK : clipENGLISH;
             }
         }
 
@@ -143,7 +143,7 @@ namespace Tool
         {
             // Unsubscribed on disable but subscribed only in Start, so after the object is
             // re-enabled it no longer follows language changes.
-            EventHolder.OnLanguageChanged -= OnLanguageChanged;
+            Eventer.OnLanguageChanged -= OnLanguageChanged;
         }
 
         private void OnLanguageChanged()

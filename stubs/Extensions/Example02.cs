@@ -1,0 +1,26 @@
+// Stand-in for the UI Extensions' FancyScrollView example 02 scroller
+// (UnityEngine.UI.Extensions.Examples.FancyScrollViewExample02.Example02): a scroller of cells
+// whose SetPage selects a page. Nothing is drawn. The asset reports the selected cell through
+// its cells' own wiring in the scene; here the stand-in-only event OnPageChanged carries the page
+// instead, so that the host can wire it to the project's listener (DialogueSceneSelection.SelectScene).
+using UnityEngine.Events;
+
+namespace UnityEngine.UI.Extensions.Examples.FancyScrollViewExample02
+{
+    public class Example02 : MonoBehaviour
+    {
+        private int m_Page;
+
+        /// <summary>Stand-in only: raised with the page by every SetPage.</summary>
+        public UnityEvent<int> OnPageChanged = new UnityEvent<int>();
+
+        /// <summary>Stand-in only: the page SetPage last selected.</summary>
+        public int CurrentPage => m_Page;
+
+        public void SetPage(int page)
+        {
+            m_Page = page;
+            OnPageChanged.Invoke(page);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for the UI Extensions' ScrollSnap (UnityEngine.UI.Extensions): a paged scroller whose
+// pages are the active children of its content. Nothing is drawn or scrolled: ChangePage sets
+// the current page (kept inside the pages when there are any) and raises onPageChange every
+// time, also for the page it is already on; listeners skip repeats themselves.
+namespace UnityEngine.UI.Extensions
+{
+    public class ScrollSnap : MonoBehaviour
+    {
+        public delegate void PageSnapChange(int page);
+
+        /// <summary>The object whose active children are the pages.</summary>
+        public Transform content;
+
+        private int m_CurrentPage;
+
+        public event PageSnapChange onPageChange;
+
+        public int CurrentPage => m_CurrentPage;
+
+        public void ChangePage(int page)
+        {
+            int pages = PageCount();
+            if (pages > 0)
+            {
+                page = Mathf.Clamp(page, 0, pages - 1);
+            }
+            m_CurrentPage = page;
+            onPageChange?.Invoke(page);
+        }
+
+        private int PageCount()
+        {
+            if (content == null)
+            {
+                return 0;
+            }
+            int count = 0;
+            foreach (Transform child in content)
+            {
+                if (child.gameObject.activeSelf)
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
+    }
+}
