@@ -100,6 +100,10 @@ namespace Player
             {
                 output.WriteLine("not a number: " + arg);
             }
+            catch (IOException e)
+            {
+                output.WriteLine(e.Message);
+            }
             foreach (Exception e in Engine.Errors.Skip(errors))
             {
                 output.WriteLine("script error: " + e.Message);
@@ -329,6 +333,12 @@ namespace Player
                     return "(" + r.texture.name + ")";
                 case CanvasGroup g when g.alpha < 1f:
                     return "[alpha " + g.alpha.ToString("0.##", CultureInfo.InvariantCulture) + "]";
+                case SpriteRenderer r when r.color.a < 1f:
+                    return "[alpha " + r.color.a.ToString("0.##", CultureInfo.InvariantCulture) + "]";
+                case Animator a when a.CurrentState.Length > 0:
+                    return "[animator: " + a.CurrentState + (a.GetBool(AnimatorController.PARAM_TALK) ? ", talking" : "") + "]";
+                case UnityEngine.Video.VideoPlayer v:
+                    return "[video " + v.time.ToString("0.##", CultureInfo.InvariantCulture) + " s" + (v.isPlaying ? ", playing" : ", paused") + "]";
                 default:
                     return null;
             }

@@ -233,7 +233,7 @@ public class CharacterSelection : MonoBehaviour
 
         skins = ordered.Select(p => p.character_id).ToList();
         positions = ordered.Select(p => p.scene_position).ToList();
-        return ordered.Select(p => p.character_name).ToList();
+        return ordered.Select(p => p.character_name ?? string.Empty).ToList();
     }
 
     /// <summary>

@@ -89,7 +89,7 @@ public class ScenarioManager : MonoBehaviour
         Initialize();
         SubscribeButtons();
 
-        LoaderJsonScenario = FindObjectOfType<VRLoadJsonFile>();
+        LoaderJsonScenario = FindObjectOfType<VRLoadJsonFile>(true);
         sceneController = FindObjectOfType<SceneController>();
     }
 

@@ -107,7 +107,8 @@ public class SceneController : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides the kids, clears the player's data and shows the start canvas.
+    /// Hides the kids, clears the player's data, shows the start canvas and tells the menu
+    /// listeners (ToolEvents.OnReturnToMenu).
     /// </summary>
     public void ReturnPlayerToMenu()
     {
@@ -133,6 +134,8 @@ public class SceneController : MonoBehaviour
         {
             canvasStart.SetActive(true);
         }
+
+        ToolEvents.OnReturnToMenu?.Invoke();
     }
 
     /// <summary>

@@ -1146,12 +1146,12 @@ public class ToolDialogueCreation : MonoBehaviour
         }
 
         // A phrase with node memberships only leaves the current node and stays in the list. A
-        // phrase with none is removed outright.
+        // phrase left with none is removed outright.
         if (atakaToDelete.dialogue_node_ids.Count > 0)
         {
             atakaToDelete.dialogue_node_ids.Remove(currentDialogueNodeIndex);
         }
-        else
+        if (atakaToDelete.dialogue_node_ids.Count == 0)
         {
             atakes.Remove(atakaToDelete);
         }
