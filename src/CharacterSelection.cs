@@ -53,8 +53,7 @@ public class CharacterSelection : MonoBehaviour
 
         Instance = this;
 
-        // Heard from Awake so the selection is ready before the listeners that open the loaded
-        // scenario (subscribed from Start) read it.
+        // The only listener: it selects the kids first, then opens the loaded scenario.
         ToolEvents.OnScenarioLoadEdit += OnScenarioLoadEdit;
     }
 
@@ -190,7 +189,8 @@ public class CharacterSelection : MonoBehaviour
     }
 
     /// <summary>
-    /// A saved scenario opened for editing brings its kids and positions.
+    /// A saved scenario opened for editing brings its kids and positions, becomes the scenario
+    /// being authored, and opens in the phrases panel in place of the menu.
     /// </summary>
     private void OnScenarioLoadEdit(Scenario scenario)
     {
@@ -217,6 +217,10 @@ public class CharacterSelection : MonoBehaviour
         }
 
         RefreshKidButtons();
+
+        ToolScenarioCreationHolder.Instance.LoadScenario(scenario);
+        ToolMenuManager.Instance.CloseMenuPanel();
+        ToolDialogueCreation.Instance.LoadScenario(scenario);
     }
 
     #endregion

@@ -26,6 +26,8 @@ public class LocaleItem : MonoBehaviour
     void OnEnable()
     {
         Eventer.OnLanguageChanged += Setup;
+        // A text shown again may have missed language changes while it was hidden.
+        Setup();
     }
 
     void OnDisable()

@@ -111,6 +111,8 @@ public class ToolMenuManager : MonoBehaviour
         }
         panelMenu.SetActive(true);
         panelLoadScenarios.SetActive(false);
+        // Back in the menu state, so the next "new scenario" switches the view again.
+        animMenu.SetBool("create", false);
 
         ToolEvents.OnReturnToMenu?.Invoke();
     }

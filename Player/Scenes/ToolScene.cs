@@ -410,8 +410,8 @@ namespace Player
 
     /// <summary>
     /// What the tool's animations do from their animator flags: the menu's "create" shows the
-    /// title and description panel in place of the menu (the panels of the next steps cover it),
-    /// the load panel's "show" shows the load panel.
+    /// title and description panel in place of the menu, the load panel's "show" shows the load
+    /// panel. The full-screen panels of the later steps cover the menu and the title panel.
     /// </summary>
     public class ToolPanelsAnimation : MonoBehaviour
     {
@@ -425,8 +425,9 @@ namespace Player
         private void LateUpdate()
         {
             bool create = animMenu.GetBool("create");
-            menu.SetActive(!create);
-            dialogueInput.SetActive(create && !coveringPanels.Any(p => p.activeSelf));
+            bool covered = coveringPanels.Any(p => p.activeSelf);
+            menu.SetActive(!create && !covered);
+            dialogueInput.SetActive(create && !covered);
             loadPanel.SetActive(animLoadPanel.GetBool("show"));
         }
     }
