@@ -339,6 +339,8 @@ namespace Player
                     return "[animator: " + a.CurrentState + (a.GetBool(AnimatorController.PARAM_TALK) ? ", talking" : "") + "]";
                 case UnityEngine.Video.VideoPlayer v:
                     return "[video " + v.time.ToString("0.##", CultureInfo.InvariantCulture) + " s" + (v.isPlaying ? ", playing" : ", paused") + "]";
+                case AudioSource a when a.clip != null:
+                    return "[audio " + a.clip.name + (a.isPlaying ? ", playing" : ", stopped") + "]";
                 default:
                     return null;
             }

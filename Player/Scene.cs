@@ -189,6 +189,9 @@ namespace Player
             Warning = Add<ToolWarningPanel>(popup, "ToolWarningPanel");
             Warning.panelWarning = Child(Warning.transform, "panelWarning", false).gameObject;
             Wire(Warning, Warning.panelWarning.transform);
+            Text(Warning.btnClosePanel.transform, "label").gameObject.AddComponent<LocaleItem>().key = "Okay";
+            Text(Warning.btnDelete.transform, "label").gameObject.AddComponent<LocaleItem>().key = "Delete";
+            Text(Warning.btnCancel.transform, "label").gameObject.AddComponent<LocaleItem>().key = "Cancel";
         }
 
         private static JsonTermsDatabase Database(string file)

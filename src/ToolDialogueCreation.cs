@@ -498,6 +498,7 @@ public class ToolDialogueCreation : MonoBehaviour
                 atakes.Remove(aka);
             }
         }
+        atakes.ForEach(b => b.dialogue_node_ids.Remove(nodeID));
 
         tabsItems.ForEach(b => { b.DeleteTab(nodeID); });
         RemoveTab(nodeID);

@@ -153,6 +153,8 @@ namespace Tests
             host.Execute("click " + Popup + "/btnClosePanel");
             Assert.True(OnScreen(Menu));
             Assert.False(OnScreen(Phrases));
+            host.Execute("click " + Menu + "/btnNewScenario");
+            Assert.True(OnScreen(Areas));
 
             Scenario saved = JsonUtility.FromJson<Scenario>(File.ReadAllText(Path.Combine(run, "ball.json")));
             Assert.Equal("3", saved.scene.scene_id);
@@ -256,23 +258,17 @@ namespace Tests
             Do(host, "click " + Popup + "/btnClosePanel", "click " + KidsPanel + "/kidButtonsContainer/kidButton(Clone)#1",
                 "click " + KidsPanel + "/btnContinue");
 
+            host.Execute("type " + Names + "/inputName1 anna");
             (string command, string warning)[] steps =
             {
-                ("type " + Names + "/inputName1 anna", null),
                 ("type " + Names + "/inputName2 anna", "KidsHasCommonName"),
                 ("type " + Names + "/inputName2", "KidsHasNoName"),
                 ("type " + Names + "/inputName2 nick", "EmptyDialogueDescText"),
                 ("type " + Names + "/inputDescription In the gym", "EmptyDialogueTitleText"),
             };
-            foreach ((string command, string warning) in steps.Where(s => s.warning != null))
-            {
-                host.Execute(steps.First(s => s.warning == null).command);
-            }
             foreach ((string command, string warning) in steps)
             {
-                host.Execute(command);
-                if (warning == null) continue;
-                host.Execute("click " + Names + "/btnCreateAtakes");
+                Do(host, command, "click " + Names + "/btnCreateAtakes");
                 Assert.Equal(Warning(warning), Popped());
                 host.Execute("click " + Popup + "/btnCancel");
                 Assert.False(OnScreen(Phrases));
@@ -347,6 +343,30 @@ namespace Tests
         }
 
         [Fact]
+        public void TheStoryViewListsEveryPhraseInOrderAndAddsForTheChosenKid()
+        {
+            Host host = Start();
+            ToPhrases(host, new[] { 0, 1, 2 }, "anna", "bob", "chris");
+            AddPhrase(host, 1, "Bob says");
+            AddPhrase(host, 3, "Anna says");
+
+            host.Execute("click " + Phrases + "/btnToggleAttakesView");
+            Assert.False(OnScreen(Columns + "/kid_1_column"));
+            Do(host, "click " + Phrases + "/btnAddAtaka", "pick " + Form + "/dropdownCharactersContainer/dropdownCharacters 2",
+                "type " + Form + "/inputAtakaText Chris says", "click " + Form + "/btnSaveAtaka");
+            string story = Host.Show(Columns + "/common_column");
+            Assert.Equal(new[] { "1 Bob", "2 Anna", "3 Chris" }, story.Split('\n')
+                .Where(l => l.Contains("titleText")).Select(l => l.Split('"')[1]));
+
+            host.Execute("click " + Phrases + "/btnToggleAttakesView");
+            Assert.False(OnScreen(Columns + "/common_column"));
+            Assert.Equal(new[] { "Bob says" }, Cards(1));
+            Assert.Equal(new[] { "Chris says" }, Cards(2));
+            Assert.Equal(new[] { "Anna says" }, Cards(3));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
         public void ADeletedPhraseGivesItsNumberToTheNextOne()
         {
             Host host = Start();
@@ -385,8 +405,10 @@ namespace Tests
             Assert.False(OnScreen(Tabs + "/tab(Clone)#1"));
             Assert.Equal(new[] { "one", "three" }, Cards(1));
             Assert.Equal(new[] { "two" }, Cards(2));
+            // What is saved: the main path only.
             host.Execute("click " + Phrases + "/btnSaveScenarioDialogue");
             Assert.Equal(new[] { "1", "2", "3" }, ToolScenarioCreationHolder.Instance.GetAtakes().Select(a => a.ataka_id));
+            Assert.All(ToolScenarioCreationHolder.Instance.GetAtakes(), a => Assert.Equal(new[] { 0 }, a.dialogue_node_ids));
             Assert.Equal(new[] { 0 }, ToolScenarioCreationHolder.Instance.GetNodes().Select(n => n.ID));
             Assert.Empty(Engine.Errors);
         }

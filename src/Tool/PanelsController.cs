@@ -338,7 +338,7 @@ namespace Tool
             panelMenu.SetActive(true);
             animMenu.SetBool("create", false);
             Eventer.OnDataReset?.Invoke();
-            OnEnterMenu?.Invoke();
+            ShowMenu();
         }
 
         private void AboutToQuit()
