@@ -31,8 +31,8 @@ namespace Player
         /// <summary>Builds and wakes a scene ("tool", "classic" or "vr") in the run folder.</summary>
         public void Load(string sceneName, string runFolder)
         {
-            Unload();
             Engine.Reset(runFolder);
+            Unload();
             FileBrowser.Reset();
             Data.WriteResources(Scene.KidCount);
             Scene = Scene.Build(sceneName);
@@ -66,6 +66,7 @@ namespace Player
             {
                 Execute(line);
             }
+            Engine.Shutdown();
             output.WriteLine(Engine.QuitRequested ? "the program has quit" : "end of input");
         }
 

@@ -63,6 +63,16 @@ namespace UnityEngine
             PlayerPrefs.Load();
         }
 
+        /// <summary>The application's end: the scene is destroyed as at quit, then the prefs are saved.</summary>
+        public static void Shutdown()
+        {
+            foreach (GameObject root in Roots)
+            {
+                DestroyNow(root);
+            }
+            PlayerPrefs.Save();
+        }
+
         /// <summary>Runs one frame.</summary>
         public static void Step()
         {
