@@ -70,6 +70,8 @@ namespace Tests
             Assert.Contains("btnChangeLanguage (flag_en)", Host.Show("Managers"));
 
             Run(host, Choose("btnFrench"));
+            Run(host, "click Tool/PhrasePanel/panelNewPhrase/btnCloseAtaka");
+            Assert.Contains("textError \"Fermer la phrase sans enregistrer les modifications ?\"", Host.Show("Warning"));
             Assert.Empty(Engine.Errors);
             Start(folder);
             Assert.Contains("textSelectedLanguage \"Français\"", Host.Show(Lang));
