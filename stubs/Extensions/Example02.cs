@@ -1,4 +1,4 @@
-// Stand-in for the UI Extensions' FancyScrollView example 02 scroller
+// Stand-in for the UI extensions' scroller example
 // (UnityEngine.UI.Extensions.Examples.FancyScrollViewExample02.Example02): a scroller of cells
 // whose SetPage selects a page. Nothing is drawn. The asset reports the selected cell through
 // its cells' own wiring in the scene; here the stand-in-only event OnPageChanged carries the page

@@ -1,4 +1,4 @@
-// Stand-in for the UI Extensions' ScrollSnap (UnityEngine.UI.Extensions): a paged scroller whose
+// Stand-in for the UI extensions' ScrollSnap (UnityEngine.UI.Extensions): a paged scroller whose
 // pages are the active children of its content. Nothing is drawn or scrolled: ChangePage sets
 // the current page (kept inside the pages when there are any) and raises onPageChange every
 // time, also for the page it is already on; listeners skip repeats themselves.

@@ -1,4 +1,4 @@
-// Stand-in for the Crosstales assets' text helpers, in the namespaces the project imports:
+// Stand-in for the file browser asset's text helpers, in the namespaces the project imports:
 // Crosstales.Common.Util (the conversions), Crosstales (string.CTToByteArray) and Crosstales.FB
 // (byte[].CTToString, which PanelsController reaches through its only import, Crosstales.FB).
 // Text is UTF-8; a null input gives an empty result.

@@ -1,4 +1,4 @@
-// Stand-in for the Crosstales File Browser asset (Crosstales.FB.FileBrowser): the open, folder
+// Stand-in for the file browser asset (Crosstales.FB.FileBrowser): the open, folder
 // and save dialogs and their completion events. The dialogs are a host's window: a call here only
 // keeps the pending dialog (stand-in-only IsDialogOpen, PendingDialog, PendingTitle,
 // PendingDirectory, PendingExtensions), and the person's choice comes back through the stand-in-only Answer(path)

@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro's dropdown (TMPro.TMP_Dropdown): the list of options and the selected
+// Stand-in for the text library's dropdown (TMPro.TMP_Dropdown): the list of options and the selected
 // index, kept inside the options, raising onValueChanged when it changes. The opened list is a
 // host part: the host sets value as a person's pick would.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro's input field (TMPro.TMP_InputField): the text with its character and
+// Stand-in for the text library's input field (TMPro.TMP_InputField): the text with its character and
 // line limits, and the value-changed, end-edit and submit events. Typing is a host part: the host
 // sets text as typing would, then calls the stand-in-only EndEdit() (focus left) or Submit()
 // (Enter pressed).

@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro's text components (TMPro): TMP_Text and TextMeshProUGUI keep the text
+// Stand-in for the text library's text components (TMPro): TMP_Text and TextMeshProUGUI keep the text
 // and the colour (from the UI Graphic). Nothing is laid out or drawn.
 using UnityEngine;
 using UnityEngine.UI;

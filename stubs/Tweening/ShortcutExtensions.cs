@@ -1,4 +1,4 @@
-// Stand-in for the DOTween asset's shortcut extensions (DG.Tweening): DOFade on a CanvasGroup's
+// Stand-in for the tweening asset's shortcut extensions (DG.Tweening): DOFade on a CanvasGroup's
 // alpha and on a SpriteRenderer's colour alpha, DOLocalMove on a Transform's local position,
 // DOLocalRotate (to Euler angles, along the shortest way) and DOLocalRotateQuaternion on its
 // local rotation. See Tween.cs for how the tweens run.

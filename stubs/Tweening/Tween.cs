@@ -1,4 +1,4 @@
-// Stand-in for the DOTween asset's core (DG.Tweening): DOTween's set-up calls, and tweens that
+// Stand-in for the tweening asset's core (DG.Tweening): its set-up calls, and tweens that
 // move a value linearly over the simulated frames. Each tween runs on the frame driver
 // (Engine.OnFrame): on its first frame it reads the start value, then advances by Time.deltaTime;
 // at the end it sets the final value exactly and runs OnComplete. A tween whose target has been
