@@ -8,6 +8,7 @@ using Crosstales.FB;
 using Player;
 using UnityEngine;
 using Xunit;
+using static Tests.Scenes;
 using Kid = AnimatorController.Character;
 
 namespace Tests
@@ -28,20 +29,7 @@ namespace Tests
         private const string Popup = "Warning/ToolWarningPanel/panelWarning";
 
         /// <summary>The classic scene in this run folder (or a new one), after the splash.</summary>
-        private static Host Start(string run = null)
-        {
-            Host host = Scenes.Start("classic", run);
-            host.Execute("wait 12");
-            return host;
-        }
-
-        private static void Do(Host host, params string[] commands)
-        {
-            foreach (string command in commands)
-            {
-                host.Execute(command);
-            }
-        }
+        private static Host Start(string run = null) => Run(Scenes.Start("classic", run), "wait 12");
 
         private static bool OnScreen(string path) => !Host.Show(path).StartsWith("no");
 
@@ -55,7 +43,7 @@ namespace Tests
         /// <summary>New scenario in the gym, the kids of these buttons picked in order, continue.</summary>
         private static void ToNames(Host host, params int[] kidButtons)
         {
-            Do(host, "click " + Menu + "/btnNewScenario", "click " + Areas + "/btnGym", "click " + Areas + "/btnShowInput");
+            Run(host, "click " + Menu + "/btnNewScenario", "click " + Areas + "/btnGym", "click " + Areas + "/btnShowInput");
             foreach (int k in kidButtons)
             {
                 host.Execute("click " + KidsPanel + "/kidButtonsContainer/kidButton(Clone)#" + k);
@@ -71,14 +59,14 @@ namespace Tests
             {
                 host.Execute("type " + Names + "/inputName" + (i + 1) + " " + names[i]);
             }
-            Do(host, "type " + Names + "/inputDescriptionTitle The ball", "type " + Names + "/inputDescription In the gym",
+            Run(host, "type " + Names + "/inputDescriptionTitle The ball", "type " + Names + "/inputDescription In the gym",
                 "click " + Names + "/btnCreateAtakes");
         }
 
         /// <summary>A phrase from the add button of that kid column (1 to 4).</summary>
         private static void AddPhrase(Host host, int column, string text)
         {
-            Do(host, "click " + Columns + "/kid_" + column + "_column/btnNewAtaka", "type " + Form + "/inputAtakaText " + text,
+            Run(host, "click " + Columns + "/kid_" + column + "_column/btnNewAtaka", "type " + Form + "/inputAtakaText " + text,
                 "click " + Form + "/btnSaveAtaka");
         }
 
@@ -122,7 +110,7 @@ namespace Tests
             // Mary, Nick, John picked in that order stand at positions 1, 2, 3.
             ToNames(host, 2, 0, 1);
             Assert.Contains(Term("GymArea"), Host.Show(Names + "/txtSceneName"));
-            Do(host, "type " + Names + "/inputName1 anna maria", "type " + Names + "/inputName2 nick", "type " + Names + "/inputName3 george",
+            Run(host, "type " + Names + "/inputName1 anna maria", "type " + Names + "/inputName2 nick", "type " + Names + "/inputName3 george",
                 "type " + Names + "/inputDescriptionTitle The ball", "type " + Names + "/inputDescription In the gym",
                 "click " + Names + "/btnCreateAtakes");
 
@@ -141,7 +129,7 @@ namespace Tests
             Assert.True(OnScreen(Tabs + "/tab(Clone)#1"));
             Assert.Equal(new[] { "Ok, me too." }, Cards(2));
 
-            Do(host, "click " + Phrases + "/btnOpenPreview", "click " + Preview + "/btnNextStep", "click " + Preview + "/btnNextStep",
+            Run(host, "click " + Phrases + "/btnOpenPreview", "click " + Preview + "/btnNextStep", "click " + Preview + "/btnNextStep",
                 "click " + Preview + "/btnNextStep");
             Assert.Contains("dialogueText \"Ok, me too.\"", Host.Show("World/Kid_BOY_2"));
             host.Execute("click " + Preview + "/btnClosePreview");
@@ -211,12 +199,12 @@ namespace Tests
             Assert.Equal(new[] { "Not really." }, Cards(2));
 
             // Back to the menu, then the same scenario from its file.
-            Do(host, "click " + Phrases + "/btnReturnFromAtakesToMenu", "click " + Popup + "/btnClosePanel",
+            Run(host, "click " + Phrases + "/btnReturnFromAtakesToMenu", "click " + Popup + "/btnClosePanel",
                 "click " + Menu + "/btnLoadJsonFile", "file " + file);
             Assert.Equal(new[] { "Hungry?" }, Cards(1));
             Assert.Equal(new[] { "Very." }, Cards(2));
 
-            Do(host, "click " + Phrases + "/btnReturnFromAtakesToMenu", "click " + Popup + "/btnClosePanel",
+            Run(host, "click " + Phrases + "/btnReturnFromAtakesToMenu", "click " + Popup + "/btnClosePanel",
                 "click " + Menu + "/btnEditScenario", "click " + Row + "/btnDelete");
             Assert.Equal(string.Format(Warning("DeleteScenario"), "scenario_4_1"), Popped());
             host.Execute("click " + Popup + "/btnDelete");
@@ -229,14 +217,14 @@ namespace Tests
         public void QuitAsksThenPlaysTheSplashAndEndsAfterSevenSeconds()
         {
             Host host = Start();
-            Do(host, "click " + Menu + "/btnMinimizeApp", "click " + Menu + "/btnQuitApp");
+            Run(host, "click " + Menu + "/btnMinimizeApp", "click " + Menu + "/btnQuitApp");
             Assert.Equal(Warning("AboutToQuit"), Popped());
             host.Execute("click " + Popup + "/btnCancel");
             host.Execute("wait 8");
             Assert.False(Engine.QuitRequested);
             Assert.True(OnScreen(Menu));
 
-            Do(host, "click " + Menu + "/btnQuitApp", "click " + Popup + "/btnClosePanel", "wait 6.5");
+            Run(host, "click " + Menu + "/btnQuitApp", "click " + Popup + "/btnClosePanel", "wait 6.5");
             Assert.True(OnScreen("Canvas/ToolMenuManager/panelSplash"));
             Assert.False(Engine.QuitRequested);
             host.Execute("wait 1");
@@ -255,7 +243,7 @@ namespace Tests
             Host host = Start();
             ToNames(host, 0);
             Assert.Equal(Warning("charactersMinLimit"), Popped());
-            Do(host, "click " + Popup + "/btnClosePanel", "click " + KidsPanel + "/kidButtonsContainer/kidButton(Clone)#1",
+            Run(host, "click " + Popup + "/btnClosePanel", "click " + KidsPanel + "/kidButtonsContainer/kidButton(Clone)#1",
                 "click " + KidsPanel + "/btnContinue");
 
             host.Execute("type " + Names + "/inputName1 anna");
@@ -268,13 +256,13 @@ namespace Tests
             };
             foreach ((string command, string warning) in steps)
             {
-                Do(host, command, "click " + Names + "/btnCreateAtakes");
+                Run(host, command, "click " + Names + "/btnCreateAtakes");
                 Assert.Equal(Warning(warning), Popped());
                 host.Execute("click " + Popup + "/btnCancel");
                 Assert.False(OnScreen(Phrases));
             }
 
-            Do(host, "type " + Names + "/inputDescriptionTitle The ball", "click " + Names + "/btnCreateAtakes");
+            Run(host, "type " + Names + "/inputDescriptionTitle The ball", "click " + Names + "/btnCreateAtakes");
             Assert.Null(Popped());
             Assert.Contains("kidName \"Anna\"", Host.Show(Columns + "/kid_1_column"));
             Assert.Contains("kidName \"Nick\"", Host.Show(Columns + "/kid_2_column"));
@@ -304,10 +292,10 @@ namespace Tests
             Assert.Empty(Cards(1));
 
             // A branch from phrase 1 shares no phrase with the main path: nothing to preview.
-            Do(host, "click " + Form + "/btnCloseAtaka");
+            Run(host, "click " + Form + "/btnCloseAtaka");
             AddPhrase(host, 1, "Hi");
             AddPhrase(host, 2, "Hello");
-            Do(host, "click " + Phrases + "/btnCreateNewNode",
+            Run(host, "click " + Phrases + "/btnCreateNewNode",
                 "click " + Columns + "/kid_1_column/kid_1_atakes_container/atakaItem(Clone)/btnSelectForNodeStart",
                 "click " + Phrases + "/btnOpenPreview");
             Assert.Equal(string.Format(Warning("PreviewUnavailable"), 1), Popped());
@@ -352,7 +340,7 @@ namespace Tests
 
             host.Execute("click " + Phrases + "/btnToggleAttakesView");
             Assert.False(OnScreen(Columns + "/kid_1_column"));
-            Do(host, "click " + Phrases + "/btnAddAtaka", "pick " + Form + "/dropdownCharactersContainer/dropdownCharacters 2",
+            Run(host, "click " + Phrases + "/btnAddAtaka", "pick " + Form + "/dropdownCharactersContainer/dropdownCharacters 2",
                 "type " + Form + "/inputAtakaText Chris says", "click " + Form + "/btnSaveAtaka");
             string story = Host.Show(Columns + "/common_column");
             Assert.Equal(new[] { "1 Bob", "2 Anna", "3 Chris" }, story.Split('\n')
@@ -375,7 +363,7 @@ namespace Tests
             AddPhrase(host, 2, "two");
             AddPhrase(host, 1, "three");
 
-            Do(host, "click " + Columns + "/kid_2_column/kid_2_atakes_container/atakaItem(Clone)/btnEdit", "wait 1",
+            Run(host, "click " + Columns + "/kid_2_column/kid_2_atakes_container/atakaItem(Clone)/btnEdit", "wait 1",
                 "click " + Form + "/btnDeleteAtaka");
             Assert.Equal(string.Format(Warning("DeleteAtaka"), "2"), Popped());
             host.Execute("click " + Popup + "/btnDelete");
@@ -393,7 +381,7 @@ namespace Tests
             AddPhrase(host, 1, "one");
             AddPhrase(host, 2, "two");
             AddPhrase(host, 1, "three");
-            Do(host, "click " + Phrases + "/btnCreateNewNode",
+            Run(host, "click " + Phrases + "/btnCreateNewNode",
                 "click " + Columns + "/kid_1_column/kid_1_atakes_container/atakaItem(Clone)#1/btnSelectForNodeStart");
             AddPhrase(host, 1, "branch");
             Assert.Equal(new[] { "one", "branch" }, Cards(1));
@@ -424,12 +412,12 @@ namespace Tests
             ToPhrases(host, new[] { 0, 1 }, "anna", "nick");
             AddPhrase(host, 1, "one");
 
-            Do(host, "click " + Phrases + "/btnSaveScenarioDialogue", "file " + Path.Combine(run, "full.json"));
+            Run(host, "click " + Phrases + "/btnSaveScenarioDialogue", "file " + Path.Combine(run, "full.json"));
             Assert.NotEqual(Warning("OnSuccessSaved"), Popped());
             Assert.NotNull(Popped());
             Assert.False(FileBrowser.Instance.IsDialogOpen);
 
-            Do(host, "click " + Popup + "/btnClosePanel", "wait 1");
+            Run(host, "click " + Popup + "/btnClosePanel", "wait 1");
             Assert.Equal("save", FileBrowser.Instance.PendingDialog);
             host.Execute("file " + Path.Combine(run, "ok.json"));
             Assert.Equal(Warning("OnSuccessSaved"), Popped());

@@ -14,6 +14,16 @@ namespace Tests
             return host;
         }
 
+        /// <summary>Acts on the scene as a person would, one command a line.</summary>
+        public static Host Run(Host host, params string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                host.Execute(line);
+            }
+            return host;
+        }
+
         public static string NewRunFolder()
         {
             return Path.Combine(Path.GetTempPath(), "scenario-tests", Guid.NewGuid().ToString("N"));

@@ -4,6 +4,7 @@ using System.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
+using static Tests.Scenes;
 
 namespace Tests
 {
@@ -21,20 +22,7 @@ namespace Tests
         private const string NewPhrase = "Tool/PhrasePanel/panelNewPhrase";
         private const string Popup = "Warning/ToolWarningPanel/panelWarning";
 
-        private static Host Start()
-        {
-            Host host = Scenes.Start("tool");
-            host.Execute("wait 12");
-            return host;
-        }
-
-        private static void Run(Host host, params string[] lines)
-        {
-            foreach (string line in lines)
-            {
-                host.Execute(line);
-            }
-        }
+        private static Host Start() => Run(Scenes.Start("tool"), "wait 12");
 
         private static string Kid(int i) => Kids + "/buttonsContainer/kid(Clone)#" + i;
 

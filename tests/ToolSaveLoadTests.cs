@@ -6,6 +6,7 @@ using System.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
+using static Tests.Scenes;
 
 namespace Tests
 {
@@ -22,20 +23,7 @@ namespace Tests
         private const string Saved = "Tool/panelTempSaved/containerTempSaveds" + Card;
         private const string Popup = "Warning/ToolWarningPanel/panelWarning";
 
-        private static Host Start(string folder = null)
-        {
-            Host host = Scenes.Start("tool", folder);
-            host.Execute("wait 12");
-            return host;
-        }
-
-        private static void Run(Host host, params string[] lines)
-        {
-            foreach (string line in lines)
-            {
-                host.Execute(line);
-            }
-        }
+        private static Host Start(string folder = null) => Run(Scenes.Start("tool", folder), "wait 12");
 
         [Fact]
         public void ASavedScenarioLoadsBackFromItsFile()

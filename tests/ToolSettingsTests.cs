@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
+using static Tests.Scenes;
 
 namespace Tests
 {
@@ -20,12 +21,6 @@ namespace Tests
         private const string Video = "Tool/VideoHelpController/background";
         private const string Slider = Video + "/sliderVideoBarDuration";
         private const string Input = "Tool/DialogueInputData/panelDialogueInput";
-
-        private static Host Run(Host host, params string[] lines)
-        {
-            foreach (string line in lines) host.Execute(line);
-            return host;
-        }
 
         private static Host Start(string folder = null) => Run(Scenes.Start("tool", folder), "wait 2");
 
