@@ -832,7 +832,8 @@ public class ToolDialogueCreation : MonoBehaviour
         cameraDialogueKids.SetActive(true);
         infoDialogueDescription.SetActive(false);
         var sceneIndex = ToolScenarioCreationHolder.Instance.GetSceneID();
-        currentDialogue = new jDialogue();
+        // The nodes (and their tabs) stay from an earlier pass through the description.
+        currentDialogue = new jDialogue { nodes = currentDialogue.nodes };
         // The dialogue ID is the scene ID plus a timestamp, for example "3_<timestamp>".
         currentDialogue.dialogue_id = sceneIndex + "_" + TimeUtilities.GetTimeStamp();
         // A new dialogue always starts from phrase "1".
@@ -1187,7 +1188,7 @@ public class ToolDialogueCreation : MonoBehaviour
     {
         if (string.IsNullOrEmpty(inputAtakaText.text))
         {
-            string index = atakaNow.ataka_id;
+            string index = isEditingAtaka ? atakaNow.ataka_id : atakaIndex.ToString();
             ToolWarningPanel.Instance.ShowError(string.Format(GetWarningText(Warnings.EmptyAtakaText), index));
             return;
         }

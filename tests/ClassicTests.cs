@@ -120,6 +120,8 @@ namespace Tests
             AddPhrase(host, 1, "Yes!");
             AddPhrase(host, 2, "Not me.");
             AddPhrase(host, 3, "Why not?");
+            // Back to the names and description and on again: the phrases and the main path stay.
+            Run(host, "click " + Phrases + "/btnEditDialogueDescription", "wait 1", "click " + Names + "/btnCreateAtakes");
             Assert.Equal(new[] { "Shall we play?", "Why not?" }, Cards(3));
 
             // A branch that leaves the main path at phrase 3, with its own phrase 5.
@@ -153,6 +155,12 @@ namespace Tests
             Assert.Equal(new[] { "1", "2", "3", "4" }, saved.atakes.Where(a => a.dialogue_node_ids.Contains(0)).Select(a => a.ataka_id));
             Assert.Equal(new[] { "1", "2", "5" }, saved.atakes.Where(a => a.dialogue_node_ids.Contains(1)).Select(a => a.ataka_id));
             Assert.Equal(new[] { saved.scenarioID }, SaveLoadManager.Instance.LoadSavedScenarios());
+
+            // Reopened from the menu's load button: both tabs and their phrases.
+            Run(host, "click " + Areas + "/btnReturn", "click " + Menu + "/btnLoadJsonFile", "file " + Path.Combine(run, "ball.json"));
+            Assert.Equal(new[] { "Shall we play?", "Why not?" }, Cards(3));
+            host.Execute("click " + Tabs + "/tab(Clone)#1/btnTab");
+            Assert.Equal(new[] { "Ok, me too." }, Cards(2));
             Assert.Empty(Engine.Errors);
         }
 
@@ -280,7 +288,7 @@ namespace Tests
                 ("click " + Phrases + "/btnCreateNewNode", Warning("new_node_few_phrases")),
                 ("click " + Phrases + "/btnDeleteCurrentNode", Warning("DeleteBasicNodeWarning")),
                 ("click " + Columns + "/kid_1_column/btnNewAtaka", null),
-                ("click " + Form + "/btnSaveAtaka", string.Format(Warning("EmptyAtakaText"), "")),
+                ("click " + Form + "/btnSaveAtaka", string.Format(Warning("EmptyAtakaText"), 1)),
                 ("click " + Columns + "/kid_2_column/btnNewAtaka", Warning("EditingNewAtaka")),
             };
             foreach ((string command, string warning) in refusals)

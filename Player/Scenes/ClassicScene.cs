@@ -85,6 +85,8 @@ namespace Player
         {
             ToolDialogueCreation dc = Add<ToolDialogueCreation>(canvas, "ToolDialogueCreation");
             dc.colAlternative = new Color(0f, 1f, 0.95f);
+            // the per-kid view comes first (m_IsStoryView starts false)
+            dc.DialogueViewType = EnumsHolder.DialogueViewType.PER_KID;
 
             // the names and description panel
             Transform panel = Child(dc.transform, "panel");
