@@ -105,6 +105,10 @@ namespace Player
             {
                 output.WriteLine(e.Message);
             }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
             foreach (Exception e in Engine.Errors.Skip(errors))
             {
                 output.WriteLine("script error: " + e.Message);
@@ -122,7 +126,7 @@ namespace Player
                 output.WriteLine("no file dialog is open");
                 return;
             }
-            FileBrowser.Instance.Answer(string.IsNullOrWhiteSpace(path) ? null : Path.GetFullPath(path));
+            FileBrowser.Instance.Answer(path);
             Engine.Step();
         }
 

@@ -89,7 +89,7 @@ public class ScenarioManager : MonoBehaviour
         Initialize();
         SubscribeButtons();
 
-        LoaderJsonScenario = FindObjectOfType<VRLoadJsonFile>(true);
+        LoaderJsonScenario = FindObjectOfType<VRLoadJsonFile>();
         sceneController = FindObjectOfType<SceneController>();
     }
 

@@ -168,7 +168,8 @@ public class SceneController : MonoBehaviour
     /// <para>Alternative node N: its own phrases (of node N and not of node 0) in ID order, linked
     /// the same way. Its first line is added to the alternativeLines (and its lineID to the
     /// alternativesIds) of the main line where node N leaves the main path: the last phrase that
-    /// belongs to node 0 and node N. Nodes are taken in ID order.</para>
+    /// belongs to node 0 and node N. Nodes are taken in ID order. At such a branch point the main
+    /// path's nextLine, when there is one, comes first among the alternativeLines.</para>
     /// <para>Each line: lineID = ataka_id, character = its kid's AnimatorController.Character,
     /// text, animation and face by name, facial weight, look target. Phrases whose kid is not
     /// among kids are left out; phrases with no node at all count as main path. The returned list
@@ -228,6 +229,10 @@ public class SceneController : MonoBehaviour
 
         foreach (LineData line in mainLines)
         {
+            if (line.alternativeLines.Count > 0 && line.nextLine != null)
+            {
+                line.alternativeLines.Insert(0, line.nextLine);
+            }
             line.alternativesIds = line.alternativeLines.Select(l => l.lineID).ToArray();
         }
 

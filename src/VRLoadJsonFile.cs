@@ -222,4 +222,9 @@ public class VRLoadJsonFile : MonoBehaviour
         scenarioOnLoad = new Scenario();
         scenarioOnLoad.dialogue = new jDialogue();
     }
+
+    void OnDestroy()
+    {
+        ToolEvents.OnReturnToMenu -= OnReturnToMenu;
+    }
 }

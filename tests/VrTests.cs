@@ -165,12 +165,18 @@ namespace Tests
             Assert.Equal(new[] { "BOY_1: Hi Mary", "GIRL_1: Do you want to play?" }, said);
             Assert.True(OnScreen("World/Kid_GIRL_1/dialogueBox/thinkingImage"));
             string buttons = Player.Host.Show(Alternatives);
-            Assert.Equal(new[] { "txt \"Yes let us play\"", "txt \"Can I play too?\"" }, Find(buttons, "txt").Select(l => l.Trim()));
+            Assert.Equal(new[] { "txt \"No thanks\"", "txt \"Yes let us play\"", "txt \"Can I play too?\"" }, Find(buttons, "txt").Select(l => l.Trim()));
 
-            host.Execute("click " + Alternatives + "/btnAlternative(Clone)#0");
+            host.Execute("click " + Alternatives + "/btnAlternative(Clone)#1");
             Assert.False(OnScreen(Canvas + "/alternativeAnswersScreen"));
             said = Watch(host, Restart);
             Assert.Equal(new[] { "BOY_1: Yes let us play", "GIRL_1: Great" }, said);
+
+            // The main path's next line is a choice too, and the main path plays on from it.
+            host.Execute("click " + Restart);
+            Watch(host, Alternatives);
+            host.Execute("click " + Alternatives + "/btnAlternative(Clone)#0");
+            Assert.Equal(new[] { "BOY_1: No thanks", "BOY_2: Bye" }, Watch(host, Restart));
             Assert.Empty(Engine.Errors);
         }
 
@@ -224,6 +230,14 @@ namespace Tests
             Assert.True(OnScreen(List));
             Assert.False(OnScreen("Start/canvasStart/panelStartScenario"));
 
+            // A file that is not JSON: the script's error is logged, the panel stays and the run goes on.
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a scenario");
+            host.Execute("click " + List + "/btnLoadFile");
+            host.Execute("file notes.txt");
+            Assert.Single(Engine.Errors);
+            Assert.True(OnScreen(List));
+            Assert.False(OnScreen("Start/canvasStart/panelStartScenario"));
+
             host.Execute("click " + List + "/btnLoadFile");
             host.Execute("file " + Path.Combine(folder, name));
             string panel = Player.Host.Show("Start/canvasStart");
@@ -235,7 +249,7 @@ namespace Tests
             host.Execute("click Start/canvasStart/panelStartScenario/btnStart");
             Assert.False(OnScreen("Start/canvasStart"));
             Assert.Equal("BOY_1: Hi Mary", Watch(host, "World/Kid_BOY_1/dialogueBox").Single());
-            Assert.Empty(Engine.Errors);
+            Assert.Single(Engine.Errors);
         }
 
         [Fact]

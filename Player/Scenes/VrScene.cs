@@ -48,15 +48,15 @@ namespace Player
             splash.UIPointer = pointer;
 
             Transform start = Root("Start");
-            var loader = Add<VRLoadJsonFile>(start, "canvasStart", false);
-            loader.canvasStart = loader.gameObject;
+            var loader = start.gameObject.AddComponent<VRLoadJsonFile>();
+            loader.canvasStart = Child(start, "canvasStart", false).gameObject;
             splash.startCanvas = loader.canvasStart;
-            loader.panelLoadScenario = Child(loader.transform, "panelLoadScenario").gameObject;
+            loader.panelLoadScenario = Child(loader.canvasStart.transform, "panelLoadScenario").gameObject;
             loader.scenarioItemsParent = Child(loader.panelLoadScenario.transform, "scenarioItemsParent");
             loader.warningMissingScenarios = Child(loader.panelLoadScenario.transform, "warningMissingScenarios").gameObject;
             Text(loader.warningMissingScenarios.transform, "txt", "No scenarios found in the [### Scenarios ###] folder.");
             Button(loader.panelLoadScenario.transform, "btnLoadFile").onClick.AddListener(loader.LoadScenarioLocally);
-            loader.panelStartScenario = Child(loader.transform, "panelStartScenario", false).gameObject;
+            loader.panelStartScenario = Child(loader.canvasStart.transform, "panelStartScenario", false).gameObject;
             loader.imageScene = Add<UnityEngine.UI.RawImage>(loader.panelStartScenario.transform, "imageScene");
             loader.textScenarioTitle = Text(loader.panelStartScenario.transform, "textScenarioTitle");
             loader.textDialodueDesc = Text(loader.panelStartScenario.transform, "textDialodueDesc");
