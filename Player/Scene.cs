@@ -172,8 +172,12 @@ namespace Player
             Localization.termsDatabase = Database("terms");
             Localization.warningsDatabase = Database("warnings");
             Localization.animationsDatabase = Database("animations");
-            Localization.flagIcons = new[] { Data.Sprite("flag_gr"), Data.Sprite("flag_en") };
-            Localization.btnChangeLanguage = Button(managers, "btnChangeLanguage");
+            // The tool scene has its own language panel (PanelLanguage) instead of the flag button.
+            if (Name != "tool")
+            {
+                Localization.flagIcons = new[] { Data.Sprite("flag_gr"), Data.Sprite("flag_en") };
+                Localization.btnChangeLanguage = Button(managers, "btnChangeLanguage");
+            }
             Add<SaveLoadManager>(managers, "SaveLoadManager");
             Holder = Add<ToolScenarioCreationHolder>(managers, "ToolScenarioCreationHolder");
             Holder.sceneTextures = Enumerable.Range(1, 5).Select(i => Data.Sprite("scene_" + i)).ToList();

@@ -1,5 +1,6 @@
 // The tool (scene "tool") through the Player: its first screen, a new scenario from the title to the
 // preview, and the checks, branches and refusals that job rests on.
+using System.IO;
 using System.Linq;
 using Player;
 using UnityEngine;
@@ -90,6 +91,11 @@ namespace Tests
         public void NewScenarioFromTitleToPreview()
         {
             Host host = ToPhrases("Nick", "John", "Mary");
+            // Back to the positions: Nick to spot 2 (John takes his spot 1), then John to spot 4.
+            string rows = Positions + "/rowsContainer/row(Clone)#";
+            Run(host, "click " + Phrases + "/btnReturn", "wait 1", "pick " + rows + "0/dropPosition 1", "pick " + rows + "1/dropPosition 3");
+            Assert.Contains("row(Clone)#1 \"John: 4\"", Host.Show(Positions));
+            Run(host, "click " + Positions + "/btnContinue", "wait 1");
             Assert.Equal("Κουζίνα", host.Scene.Holder.GetSceneName());
             Assert.Contains("sceneImage (scene_4)", Host.Show(Phrases + "/preview"));
 
@@ -120,10 +126,17 @@ namespace Tests
             string world = Host.Show("World");
             Assert.Contains("Kid_BOY_2 [animator: LAUGH, talking]\n    dialogueBox\n      talkingImage\n      dialogueText \"Yes please, thank you!\"", world);
             Assert.DoesNotContain("Kid_GIRL_2", world);
+            Assert.Equal(Host.Find("Tool/CharactersController/kidSpot2").transform.position, host.Scene.Kids[(int)AnimatorController.Character.BOY_1].transform.position);
+            Assert.Equal(Host.Find("Tool/CharactersController/kidSpot4").transform.position, host.Scene.Kids[(int)AnimatorController.Character.BOY_2].transform.position);
 
             Run(host, "click " + Preview + "/btnPreviewRestart", "click " + Item(3) + "/btnPhrase", "wait 0.5");
             Assert.Contains("Kid_BOY_2 [animator: CLAP, talking]", Host.Show("World"));
             Assert.Contains("dialogueText \"Great, let us eat.\"", Host.Show("World"));
+
+            string file = Path.Combine(Application.persistentDataPath, "canteen.json");
+            Run(host, "click " + Phrases + "/btnSaveDialogue", "wait 0.5", "file " + file);
+            Scenario saved = JsonUtility.FromJson<Scenario>(File.ReadAllText(file));
+            Assert.Equal(new[] { "Nick 2", "John 4", "Mary 3" }, saved.dialogue.characters_positions.Select(p => p.character_name + " " + p.scene_position));
             Assert.Empty(Engine.Errors);
         }
 

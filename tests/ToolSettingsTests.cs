@@ -60,10 +60,6 @@ namespace Tests
             Assert.Contains("label \"Νεύμα με το χέρι\"", Host.Show(Body));
             Assert.Contains("label \"Κίνηση σώματος\"", Host.Show(Body));
 
-            Run(host, "click Managers/btnChangeLanguage");
-            Assert.Contains("label \"Wave\"", Host.Show(Body));
-            Assert.Contains("btnChangeLanguage (flag_en)", Host.Show("Managers"));
-
             Run(host, Choose("btnFrench"));
             Run(host, "click Tool/PhrasePanel/panelNewPhrase/btnCloseAtaka");
             Assert.Contains("textError \"Fermer la phrase sans enregistrer les modifications ?\"", Host.Show("Warning"));

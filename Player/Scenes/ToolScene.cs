@@ -166,6 +166,7 @@ namespace Player
             Label(positionsPanel, "help", "CharactersViewingPositionHelp");
             positions.rowsContainer = Child(positionsPanel, "rowsContainer");
             positions.rowPrefab = Prefab<TextMeshProUGUI>("row").transform;
+            Add<TMP_Dropdown>(positions.rowPrefab, "dropPosition").AddOptions(new List<string> { "1", "2", "3", "4" });
             positions.btnContinue = Btn(positionsPanel, "btnContinue", "Continue");
             positions.btnReturn = Btn(positionsPanel, "btnReturn");
             homeButtons.Add(Btn(positionsPanel, "btnHome"));

@@ -8,8 +8,8 @@ namespace Tool
 {
     /// <summary>
     /// The step between the kids and the phrases: shows the chosen kids with their scene
-    /// positions (1 to 4, in the order they come), stores them in the scenario and opens the
-    /// phrases.
+    /// positions (1 to 4, at first in the order they come), lets the person choose each kid's
+    /// position, stores them in the scenario and opens the phrases.
     /// </summary>
     public class DialogueCharactersPositions : MonoBehaviour
     {
@@ -19,7 +19,7 @@ namespace Tool
         [Space]
         public Transform rowsContainer;
         /// <summary>
-        /// A row with a TextMeshProUGUI: "name: position".
+        /// A row with a TextMeshProUGUI: "name: position", and a TMP_Dropdown of the positions 1 to 4.
         /// </summary>
         public Transform rowPrefab;
 
@@ -102,12 +102,45 @@ namespace Tool
             for (int i = 0; i < kids.Count; i++)
             {
                 Transform row = Instantiate(rowPrefab, rowsContainer);
-                TextMeshProUGUI label = row.GetComponentInChildren<TextMeshProUGUI>(true);
+                TMP_Dropdown dropPosition = row.GetComponentInChildren<TMP_Dropdown>(true);
+                if (dropPosition)
+                {
+                    int kidIndex = i;
+                    dropPosition.onValueChanged.AddListener(value => ChoosePosition(kidIndex, value + 1));
+                }
+                rows.Add(row);
+            }
+            RefreshRows();
+        }
+
+        /// <summary>
+        /// Puts the kid at that position; a kid already there takes the kid's old position.
+        /// </summary>
+        private void ChoosePosition(int kidIndex, int position)
+        {
+            int other = kidPositions.IndexOf(position);
+            if (other >= 0)
+            {
+                kidPositions[other] = kidPositions[kidIndex];
+            }
+            kidPositions[kidIndex] = position;
+            RefreshRows();
+        }
+
+        private void RefreshRows()
+        {
+            for (int i = 0; i < rows.Count; i++)
+            {
+                TextMeshProUGUI label = rows[i].GetComponentInChildren<TextMeshProUGUI>(true);
                 if (label)
                 {
                     label.text = kids[i].character_name + ": " + kidPositions[i];
                 }
-                rows.Add(row);
+                TMP_Dropdown dropPosition = rows[i].GetComponentInChildren<TMP_Dropdown>(true);
+                if (dropPosition)
+                {
+                    dropPosition.SetValueWithoutNotify(kidPositions[i] - 1);
+                }
             }
         }
 

@@ -137,7 +137,7 @@ namespace UnityEngine
             time += Time.deltaTime;
             if (clip.length > 0 && time >= clip.length)
             {
-                time = loop ? 0 : clip.length;
+                time = 0;
                 isPlaying = loop;
             }
         }
