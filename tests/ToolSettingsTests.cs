@@ -65,11 +65,13 @@ namespace Tests
             Assert.Contains("btnChangeLanguage (flag_en)", Host.Show("Managers"));
 
             Run(host, Choose("btnFrench"));
+            Assert.Contains("title \"Créer les phrases\"", Host.Show(Phrases));
             Run(host, "click Tool/PhrasePanel/panelNewPhrase/btnCloseAtaka");
             Assert.Contains("textError \"Fermer la phrase sans enregistrer les modifications ?\"", Host.Show("Warning"));
             Assert.Empty(Engine.Errors);
-            Start(folder);
+            OpenTemplates(Start(folder));
             Assert.Contains("textSelectedLanguage \"Français\"", Host.Show(Lang));
+            Assert.Contains("title \"Une place en classe\"", Host.Show("Tool/panelTemplates"));
         }
 
         [Fact]

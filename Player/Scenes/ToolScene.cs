@@ -346,6 +346,11 @@ namespace Player
             var prepare = Add<ToolPrepareLoadScenario>(tool, "ToolPrepareLoadScenario");
             prepare.templates.Add(Data.Template("gr"));
             prepare.templatesEnglish.Add(Data.Template("en"));
+            prepare.templatesTURKISH.Add(Data.Template("tr"));
+            prepare.templatesFRENCH.Add(Data.Template("fr"));
+            prepare.templatesPORTUGUESE.Add(Data.Template("pt"));
+            prepare.templatesSPANISH.Add(Data.Template("es"));
+            prepare.templatesGERMAN.Add(Data.Template("de"));
             prepare.containerTemplates = containerTemplates;
             prepare.prefabTemplateItem = template.transform;
 
