@@ -61,11 +61,13 @@ namespace Tests
             Assert.Contains("label \"Κίνηση σώματος\"", Host.Show(Body));
 
             Run(host, Choose("btnFrench"));
+            Assert.Contains("title \"Créer les phrases\"", Host.Show(Phrases));
             Run(host, "click Tool/PhrasePanel/panelNewPhrase/btnCloseAtaka");
             Assert.Contains("textError \"Fermer la phrase sans enregistrer les modifications ?\"", Host.Show("Warning"));
             Assert.Empty(Engine.Errors);
-            Start(folder);
+            OpenTemplates(Start(folder));
             Assert.Contains("textSelectedLanguage \"Français\"", Host.Show(Lang));
+            Assert.Contains("title \"Une place en classe\"", Host.Show("Tool/panelTemplates"));
         }
 
         [Fact]
