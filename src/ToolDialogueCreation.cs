@@ -1146,8 +1146,8 @@ public class ToolDialogueCreation : MonoBehaviour
             Destroy(atakaItem.gameObject);
         }
 
-        // A phrase with node memberships only leaves the current node and stays in the list. A
-        // phrase left with none is removed outright.
+        // The phrase leaves the current node; it stays in the list while it is in another node,
+        // and a phrase left in no node is removed outright.
         if (atakaToDelete.dialogue_node_ids.Count > 0)
         {
             atakaToDelete.dialogue_node_ids.Remove(currentDialogueNodeIndex);

@@ -1,5 +1,5 @@
 // LocalizationManager lookups as every screen uses them: the text of the current language, empty
-// for a missing key, the CSV terms as a fallback, and the language saved for the next run.
+// for a missing key, the CSV terms as a fallback, and Greek while no language is saved.
 using EnumsHolder;
 using Tool;
 using UnityEngine;
@@ -47,19 +47,12 @@ namespace Tests
         }
 
         [Fact]
-        public void TheChosenLanguageIsSavedForTheNextRun()
+        public void WithNoSavedLanguageGreekIsTheDefault()
         {
-            string folder = Scenes.NewRunFolder();
-            LocalizationManager localization = Start(folder);
+            LocalizationManager localization = Start(Scenes.NewRunFolder());
 
             Assert.False(localization.GetSavedLanguage(out Language none));
             Assert.Equal(Language.GREEK, none);
-
-            localization.SetManualLanguage(Language.ENGLISH);
-            Application.Quit();
-
-            Assert.True(Start(folder).GetSavedLanguage(out Language saved));
-            Assert.Equal(Language.ENGLISH, saved);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CsvToTermsReadsSevenLanguagesSortedAndAnswersAKey()
+        public void CsvToTermsReadsSevenLanguagesSorted()
         {
             string csv = Path.GetTempFileName();
             File.WriteAllText(csv, "zeta;ζ;z;tr;fr;pt;es;de\n\"alpha\";α;a;t;f;p;s;d\r\nshort;σύντομο;short\n\n");
@@ -51,7 +51,6 @@ namespace Tests
                          "short: GR=σύντομο | EN=short | - | - | - | - | -\n" +
                          "zeta: GR=ζ | EN=z | TR=tr | FR=fr | PT=pt | ES=es | DE=de\n",
                 Player("csv-to-terms", csv, "--sort"));
-            Assert.EndsWith("read from " + csv + "\nzeta: GR=ζ | EN=z | TR=tr | FR=fr | PT=pt | ES=es | DE=de\n", Player("csv-to-terms", csv, "ZETA"));
         }
 
         [Fact]

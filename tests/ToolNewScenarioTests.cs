@@ -302,7 +302,7 @@ namespace Tests
 
             Run(host, "click " + Preview + "/btnPreviewNext");
             Assert.StartsWith("not on screen", Host.Show("World/Kid_BOY_1/dialogueBox"));
-            Assert.Contains(nick.animatorController.animator.Triggers, t => t == "turnLeft" || t == "turnRight");
+            Assert.True(nick.animatorController.animator.GetBool("turnLeft") || nick.animatorController.animator.GetBool("turnRight"));
             Run(host, "wait 2");
             Assert.Contains("dialogueText \"Look at me\"", Host.Show("World/Kid_BOY_1"));
             Assert.Equal(Object.FindObjectOfType<LookAtTarget>().transform, nick.targetToLook);
@@ -314,7 +314,7 @@ namespace Tests
             Assert.Contains("dialogueText \"Nick, hello\"", Host.Show("World/Kid_BOY_2"));
             Assert.Equal(nick.transform, john.targetToLook);
             Vector3 toNick = nick.transform.position - john.transform.position;
-            Assert.True(Vector3.Dot(john.transform.forward, toNick.normalized) > 0.99f);
+            Assert.True(Vector3.Distance(john.transform.rotation * Vector3.forward, toNick.normalized) < 0.14f);
         }
     }
 }

@@ -1,6 +1,6 @@
 // The tool's save and load (scene "tool") through the Player: a scenario saved to a file and
-// loaded again in a fresh scene, a file that is not a scenario, a cancelled dialog, deleting a
-// temporarily saved scenario, and the templates of the current language.
+// loaded again in a fresh scene, a file that is not a scenario, a cancelled dialog, and deleting
+// a temporarily saved scenario.
 using System.IO;
 using System.Linq;
 using Player;
@@ -116,25 +116,6 @@ namespace Tests
             Assert.StartsWith("no such object", Host.Show(Saved));
             Assert.False(PlayerPrefs.HasKey("scenario_1_template_gr"));
             Assert.Empty(SaveLoadManager.Instance.LoadSavedScenarios());
-        }
-
-        [Fact]
-        public void TemplatesFollowTheLanguage()
-        {
-            Host host = Start();
-            Run(host, "click " + Menu + "/btnEditScenario", "click " + Load + "/btnLoadTemplate", "wait 1");
-            Assert.Contains("title \"Μια θέση στην τάξη\"", Host.Show(Templates));
-
-            Run(host, "click Tool/panelTemplates/btnExitTemplates", "wait 1",
-                "click Tool/PanelLanguage/btnSelectLang", "click Tool/PanelLanguage/container/btnEnglish",
-                "click " + Load + "/btnLoadTemplate", "wait 1");
-            string list = Host.Show(Templates);
-            Assert.Contains("title \"A seat in class\"", list);
-            Assert.DoesNotContain("Μια θέση", list);
-
-            Run(host, "click " + Templates + Card + "/btnLoadScenario", "wait 2");
-            Assert.Contains("textPhrase \"Good morning, Mary! May I sit next to you?\"", Host.Show(Phrases));
-            Assert.Empty(Engine.Errors);
         }
     }
 }

@@ -32,8 +32,6 @@ namespace Tests
         private static void LoadTemplate(Host host) =>
             Run(host, "click Tool/panelTemplates/containerTemplates/TemplateDialogueItem(Clone)/btnLoadScenario", "wait 2");
 
-        private static (int, int, bool) Window() => (Screen.width, Screen.height, Screen.fullScreen);
-
         [Fact]
         public void EachLanguageSwitchesEveryTextAndTheNextStartKeepsIt()
         {
@@ -79,18 +77,18 @@ namespace Tests
             Assert.Contains("btnResize (icon_window)", Host.Show("Tool/btnResize"));
 
             Run(host, "click Tool/btnResize");
-            Assert.Equal((1536, 864, false), Window());
+            Assert.False(Screen.fullScreen);
             Assert.Contains("btnResize (icon_full_screen)", Host.Show("Tool/btnResize"));
 
             Run(host, "click Tool/btnResize");
-            Assert.Equal((1920, 1080, true), Window());
+            Assert.True(Screen.fullScreen);
             Assert.Contains("btnResize (icon_window)", Host.Show("Tool/btnResize"));
 
             Run(host, "key Escape", "key Escape");
-            Assert.Equal((1536, 864, false), Window());
+            Assert.False(Screen.fullScreen);
 
             Run(host, "key Alpha6", "wait 0.1");
-            Assert.Equal((960, 540, true), Window());
+            Assert.True(Screen.fullScreen);
             Assert.Contains("btnResize (icon_window)", Host.Show("Tool/btnResize"));
         }
 

@@ -35,11 +35,6 @@ namespace UnityEngine.Events
             }
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            m_Listeners.RemoveAll(l => l == call);
-        }
-
         public override void RemoveAllListeners()
         {
             m_Listeners.Clear();
@@ -69,11 +64,6 @@ namespace UnityEngine.Events
             {
                 m_Listeners.Add(call);
             }
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            m_Listeners.RemoveAll(l => l == call);
         }
 
         public override void RemoveAllListeners()

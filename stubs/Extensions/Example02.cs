@@ -9,17 +9,11 @@ namespace UnityEngine.UI.Extensions.Examples.FancyScrollViewExample02
 {
     public class Example02 : MonoBehaviour
     {
-        private int m_Page;
-
         /// <summary>Stand-in only: raised with the page by every SetPage.</summary>
         public UnityEvent<int> OnPageChanged = new UnityEvent<int>();
 
-        /// <summary>Stand-in only: the page SetPage last selected.</summary>
-        public int CurrentPage => m_Page;
-
         public void SetPage(int page)
         {
-            m_Page = page;
             OnPageChanged.Invoke(page);
         }
     }

@@ -1,7 +1,7 @@
 // Stand-in for the UI extensions' ScrollSnap (UnityEngine.UI.Extensions): a paged scroller whose
-// pages are the active children of its content. Nothing is drawn or scrolled: ChangePage sets
-// the current page (kept inside the pages when there are any) and raises onPageChange every
-// time, also for the page it is already on; listeners skip repeats themselves.
+// pages are the active children of its content. Nothing is drawn or scrolled: ChangePage raises
+// onPageChange with the page (kept inside the pages when there are any) every time, also for the
+// page it is already on; listeners skip repeats themselves.
 namespace UnityEngine.UI.Extensions
 {
     public class ScrollSnap : MonoBehaviour
@@ -11,11 +11,7 @@ namespace UnityEngine.UI.Extensions
         /// <summary>The object whose active children are the pages.</summary>
         public Transform content;
 
-        private int m_CurrentPage;
-
         public event PageSnapChange onPageChange;
-
-        public int CurrentPage => m_CurrentPage;
 
         public void ChangePage(int page)
         {
@@ -24,7 +20,6 @@ namespace UnityEngine.UI.Extensions
             {
                 page = Mathf.Clamp(page, 0, pages - 1);
             }
-            m_CurrentPage = page;
             onPageChange?.Invoke(page);
         }
 

@@ -1,9 +1,9 @@
-// Stand-in for the file browser asset (Crosstales.FB.FileBrowser): the open, folder
-// and save dialogs and their completion events. The dialogs are a host's window: a call here only
-// keeps the pending dialog (stand-in-only IsDialogOpen, PendingDialog, PendingTitle,
-// PendingDirectory, PendingExtensions), and the person's choice comes back through the stand-in-only Answer(path)
-// from the console of the start or a test. Answer reads (open) or writes (save) that file and
-// raises the asset's event; a null or empty path is a cancelled dialog, answered "not selected".
+// Stand-in for the file browser asset (Crosstales.FB.FileBrowser): the open, folder and save
+// dialogs and the open and save completion events. The dialogs are a host's window: a call here
+// only keeps the pending dialog (stand-in-only IsDialogOpen, PendingDialog, PendingDirectory), and
+// the person's choice comes back through the stand-in-only Answer(path) from the console of the
+// start or a test. Answer reads (open) or writes (save) that file and raises the asset's event; a
+// null or empty path is a cancelled dialog, answered "not selected".
 // The instance is made on first use; the host drops it between scenes with the stand-in-only
 // Reset().
 using System;
@@ -13,8 +13,6 @@ using UnityEngine;
 namespace Crosstales.FB
 {
     public delegate void OpenFilesComplete(bool selected, string singleFile, string[] files);
-
-    public delegate void OpenFoldersComplete(bool selected, string singleFolder, string[] folders);
 
     public delegate void SaveFileComplete(bool selected, string file);
 
@@ -27,8 +25,6 @@ namespace Crosstales.FB
         public static FileBrowser Instance => s_Instance ??= new FileBrowser();
 
         public event OpenFilesComplete OnOpenFilesComplete;
-
-        public event OpenFoldersComplete OnOpenFoldersComplete;
 
         public event SaveFileComplete OnSaveFileComplete;
 
@@ -44,14 +40,8 @@ namespace Crosstales.FB
         /// <summary>Stand-in only: the dialog waiting for Answer: "open", "folder" or "save"; null when none.</summary>
         public string PendingDialog { get; private set; }
 
-        /// <summary>Stand-in only: the title of the waiting dialog.</summary>
-        public string PendingTitle { get; private set; }
-
         /// <summary>Stand-in only: the folder the waiting dialog starts in (may be empty); a relative answer is taken from there.</summary>
         public string PendingDirectory { get; private set; }
-
-        /// <summary>Stand-in only: the file extensions the waiting dialog offers (without dots).</summary>
-        public string[] PendingExtensions => (string[])m_Extensions.Clone();
 
         /// <summary>Stand-in only: forgets the instance, its listeners and any waiting dialog (between scenes).</summary>
         public static void Reset()
@@ -61,29 +51,29 @@ namespace Crosstales.FB
 
         public void OpenFilesAsync(string title, string directory, string defaultName, bool multiselect, params string[] extensions)
         {
-            Open("open", title, directory, extensions);
+            Open("open", directory, extensions);
         }
 
         public void OpenSingleFolderAsync()
         {
-            Open("folder", "Open folder", null, null);
+            Open("folder", null, null);
         }
 
         public void OpenFoldersAsync(bool multiselect)
         {
-            Open("folder", "Open folders", null, null);
+            Open("folder", null, null);
         }
 
         public void SaveFileAsync(string title, string directory, string defaultName, params string[] extensions)
         {
-            Open("save", title, directory, extensions);
+            Open("save", directory, extensions);
         }
 
         /// <summary>
         /// Stand-in only: the person's choice in the waiting dialog; null or empty cancels it.
         /// Open reads the file into CurrentOpenSingleFileData and raises OnOpenFilesComplete; save
         /// writes CurrentSaveFileData to the file (adding the first offered extension when the
-        /// name has none) and raises OnSaveFileComplete; folder raises OnOpenFoldersComplete.
+        /// name has none) and raises OnSaveFileComplete; folder only closes the dialog.
         /// A file to open that does not exist, or a folder to save in that does not exist, throws
         /// and leaves the dialog waiting, as a dialog does not accept such a choice.
         /// </summary>
@@ -123,12 +113,11 @@ namespace Crosstales.FB
                         throw new DirectoryNotFoundException("No folder at " + full);
                     }
                     Close();
-                    OnOpenFoldersComplete?.Invoke(selected, full, selected ? new[] { full } : new string[0]);
                     break;
             }
         }
 
-        private void Open(string dialog, string title, string directory, string[] extensions)
+        private void Open(string dialog, string directory, string[] extensions)
         {
             if (PendingDialog != null)
             {
@@ -136,7 +125,6 @@ namespace Crosstales.FB
                 return;
             }
             PendingDialog = dialog;
-            PendingTitle = title ?? string.Empty;
             PendingDirectory = directory ?? string.Empty;
             m_Extensions = extensions ?? new string[0];
         }
@@ -144,7 +132,6 @@ namespace Crosstales.FB
         private void Close()
         {
             PendingDialog = null;
-            PendingTitle = null;
             PendingDirectory = null;
             m_Extensions = new string[0];
         }

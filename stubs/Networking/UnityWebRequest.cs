@@ -38,17 +38,17 @@ namespace UnityEngine.Networking
             }
             if (m_Sent)
             {
-                throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered.");
+                throw new InvalidOperationException("This request was sent before; a request is sent only once.");
             }
             m_Sent = true;
             string path = LocalPath(url);
             if (path == null)
             {
-                Fail("Cannot connect to destination host");
+                Fail("Only local files can be requested here, not " + url);
             }
             else if (!File.Exists(path))
             {
-                Fail("Cannot connect to destination host: no file at " + path);
+                Fail("No file at " + path);
             }
             else
             {

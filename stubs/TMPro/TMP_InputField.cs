@@ -1,7 +1,6 @@
 // Stand-in for the text library's input field (TMPro.TMP_InputField): the text with its character and
 // line limits, and the value-changed, end-edit and submit events. Typing is a host part: the host
-// sets text as typing would, then calls the stand-in-only EndEdit() (focus left) or Submit()
-// (Enter pressed).
+// sets text as typing would, then raises onEndEdit with the text, as leaving the field does.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -90,29 +89,6 @@ namespace TMPro
                 m_LineLimit = value;
                 SetText(m_Text, true);
             }
-        }
-
-        /// <summary>Stand-in only: the person leaves the field; raises onEndEdit with the text when the field can be used.</summary>
-        public bool EndEdit()
-        {
-            if (!CanBeUsed())
-            {
-                return false;
-            }
-            m_OnEndEdit.Invoke(m_Text);
-            return true;
-        }
-
-        /// <summary>Stand-in only: the person presses Enter; raises onSubmit, then onEndEdit as the field loses focus.</summary>
-        public bool Submit()
-        {
-            if (!CanBeUsed())
-            {
-                return false;
-            }
-            m_OnSubmit.Invoke(m_Text);
-            m_OnEndEdit.Invoke(m_Text);
-            return true;
         }
 
         private void SetText(string input, bool notify)

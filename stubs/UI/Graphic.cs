@@ -1,6 +1,6 @@
 // Stand-in for the engine's UI Graphic, Image and RawImage (UnityEngine.UI): the colour and the
-// picture they show. Nothing is drawn; CrossFadeAlpha keeps the alpha it fades to, readable in
-// CrossFadeAlphaTarget, since the fade itself happens in the renderer (a host part).
+// picture they show. Nothing is drawn; CrossFadeAlpha does nothing, since the fade happens in the
+// renderer (a host part).
 namespace UnityEngine.UI
 {
     public abstract class Graphic : MonoBehaviour
@@ -8,21 +8,14 @@ namespace UnityEngine.UI
         [SerializeField]
         private Color m_Color = Color.white;
 
-        [SerializeField]
-        private float m_CrossFadeAlphaTarget = 1f;
-
         public virtual Color color
         {
             get { return m_Color; }
             set { m_Color = value; }
         }
 
-        /// <summary>Stand-in only: the alpha the last CrossFadeAlpha faded the drawn graphic to (1 at first).</summary>
-        public float CrossFadeAlphaTarget => m_CrossFadeAlphaTarget;
-
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
-            m_CrossFadeAlphaTarget = alpha;
         }
     }
 

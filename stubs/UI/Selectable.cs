@@ -1,6 +1,6 @@
-// Stand-in for the engine's UI Selectable and Button (UnityEngine.UI): the interactable flag,
-// selection, and the click event. Pointer input is a host part: the start and the tests click a
-// button with the stand-in-only Press().
+// Stand-in for the engine's UI Selectable and Button (UnityEngine.UI): the interactable flag
+// and the click event. Selection and pointer input are a host part: the start and the tests
+// click a button with the stand-in-only Press().
 using System;
 using UnityEngine.Events;
 
@@ -10,9 +10,6 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         private bool m_Interactable = true;
-
-        /// <summary>Stand-in only: the selectable that Select() last selected (the event system's selection).</summary>
-        public static Selectable Selected { get; private set; }
 
         public bool interactable
         {
@@ -24,30 +21,14 @@ namespace UnityEngine.UI
 
         public virtual void Select()
         {
-            Selected = this;
         }
 
         /// <summary>
-        /// Whether a person can use it now: interactable, active, enabled, and no parent CanvasGroup
-        /// that turns interaction off, as the engine's rule is.
+        /// Whether a person can use it now: interactable, active and enabled.
         /// </summary>
         internal bool CanBeUsed()
         {
-            if (!interactable || !enabled || !gameObject.activeInHierarchy)
-            {
-                return false;
-            }
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.interactable)
-                    {
-                        return false;
-                    }
-                }
-            }
-            return true;
+            return interactable && enabled && gameObject.activeInHierarchy;
         }
     }
 
@@ -72,7 +53,7 @@ namespace UnityEngine.UI
 
         /// <summary>
         /// Stand-in only: a person's click. Raises onClick when the button can be used (interactable,
-        /// active in the hierarchy, enabled, not in a non-interactable CanvasGroup); returns whether it did.
+        /// active in the hierarchy, enabled); returns whether it did.
         /// </summary>
         public bool Press()
         {

@@ -10,32 +10,22 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        public TextAsset() : this(string.Empty)
-        {
-        }
-
         public TextAsset(string text)
         {
             this.text = text;
         }
 
         public string text { get; }
-
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
     }
 
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
         }
     }
 
@@ -45,8 +35,6 @@ namespace UnityEngine
 
         public RenderTexture(int width, int height, int depth)
         {
-            this.width = width;
-            this.height = height;
         }
     }
 
@@ -60,11 +48,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "sprite" };
+            return new Sprite { texture = texture, name = texture != null ? texture.name : "sprite" };
         }
     }
 
@@ -107,7 +94,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public bool playOnAwake = true;
-        public float volume = 1f;
         public float time;
 
         public bool isPlaying { get; private set; }
@@ -115,11 +101,6 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = clip != null;
-        }
-
-        public void Pause()
-        {
-            isPlaying = false;
         }
 
         public void Stop()
@@ -150,35 +131,15 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         private readonly Dictionary<int, string> states = new Dictionary<int, string>();
-        private readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 
         /// <summary>Stand-in only: the state last played on the base layer.</summary>
-        public string CurrentState => StateOf(0);
-
-        /// <summary>Stand-in only: the state last played on a layer.</summary>
-        public string StateOf(int layer) => states.TryGetValue(layer, out string s) ? s : string.Empty;
-
-        /// <summary>Stand-in only: the triggers set and not yet reset, in order.</summary>
-        public readonly List<string> Triggers = new List<string>();
+        public string CurrentState => states.TryGetValue(0, out string s) ? s : string.Empty;
 
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-
-        public void SetTrigger(string name)
-        {
-            parameters[name] = true;
-            Triggers.Add(name);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            parameters.Remove(name);
-            Triggers.Remove(name);
-        }
+        public void SetTrigger(string name) => parameters[name] = true;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
         {
@@ -190,13 +151,9 @@ namespace UnityEngine
             Play(stateName, layer);
         }
 
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1)
+        public void SetLayerWeight(int layerIndex, float weight)
         {
-            Play(stateName, layer);
         }
-
-        public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
-        public float GetLayerWeight(int layerIndex) => layerWeights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f;
     }
 
     public class Camera : Behaviour
@@ -205,15 +162,13 @@ namespace UnityEngine
         {
             get
             {
-                Camera[] cams = FindObjectsOfType<Camera>();
-                return cams.FirstOrDefault(c => c.CompareTag("MainCamera") && c.enabled) ?? cams.FirstOrDefault(c => c.enabled);
+                return FindObjectsOfType<Camera>(false).FirstOrDefault(c => c.enabled);
             }
         }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
     }
 
     public class SpriteRenderer : Renderer

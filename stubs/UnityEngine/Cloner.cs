@@ -16,7 +16,7 @@ namespace UnityEngine
         {
             if (Object.IsNull(original))
             {
-                throw new ArgumentException("The Object you want to instantiate is null.");
+                throw new ArgumentException("Instantiate was given no object to copy.");
             }
             if (original is ScriptableObject so)
             {
@@ -51,7 +51,6 @@ namespace UnityEngine
             {
                 copy.SetActive(false);
             }
-            copy.tag = source.tag;
             var from = (RectTransform)source.transform;
             var to = (RectTransform)copy.transform;
             map[from] = to;

@@ -390,11 +390,6 @@ namespace UnityEngine
             invocations.RemoveAll(i => i.target == target && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invocations.Any(i => i.target == target && i.method == method);
-        }
-
         private static void RunInvocations()
         {
             foreach (Invocation i in invocations.Where(i => i.due <= Time.time + 1e-4f).OrderBy(i => i.due).ToList())
@@ -416,11 +411,10 @@ namespace UnityEngine
             }
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine on '" + owner.name + "': the object is not active, so the routine does not run.");
                 return null;
             }
-            var co = new Coroutine { owner = owner };
-            co.stack.Push(routine);
+            var co = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(co);
             Advance(co);
             return co;
@@ -435,14 +429,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine co in coroutines.Where(c => c.owner == owner).ToList())
-            {
-                StopCoroutine(co);
-            }
-        }
-
         private static void Resume(bool endOfFrame)
         {
             foreach (Coroutine co in coroutines.ToList())
@@ -451,7 +437,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (co.resumeAt > Time.time + 1e-4f || co.waitOperation != null && !co.waitOperation.isDone || co.waitCoroutine != null && !co.waitCoroutine.done)
+                if (co.resumeAt > Time.time + 1e-4f || co.waitOperation != null && !co.waitOperation.isDone)
                 {
                     continue;
                 }
@@ -468,67 +454,52 @@ namespace UnityEngine
             co.resumeAt = 0;
             co.waitEndOfFrame = false;
             co.waitOperation = null;
-            co.waitCoroutine = null;
             co.startedFrame = Time.frameCount;
-            while (co.stack.Count > 0)
+            bool more;
+            try
             {
-                IEnumerator top = co.stack.Peek();
-                bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    StopCoroutine(co);
-                    return;
-                }
-                if (co.done)
-                {
-                    return;
-                }
-                if (!more)
-                {
-                    co.stack.Pop();
-                    continue;
-                }
-                switch (top.Current)
-                {
-                    case IEnumerator nested:
-                        co.stack.Push(nested);
-                        continue;
-                    case WaitForSeconds w:
-                        co.resumeAt = Time.time + w.seconds;
-                        co.startedFrame = -1;
-                        return;
-                    case WaitForEndOfFrame _:
-                        co.waitEndOfFrame = true;
-                        return;
-                    case AsyncOperation op:
-                        co.waitOperation = op;
-                        return;
-                    case Coroutine other:
-                        co.waitCoroutine = other;
-                        return;
-                    default:
-                        return;
-                }
+                more = co.routine.MoveNext();
             }
-            co.done = true;
-            coroutines.Remove(co);
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                StopCoroutine(co);
+                return;
+            }
+            if (co.done)
+            {
+                return;
+            }
+            if (!more)
+            {
+                co.done = true;
+                coroutines.Remove(co);
+                return;
+            }
+            switch (co.routine.Current)
+            {
+                case WaitForSeconds w:
+                    co.resumeAt = Time.time + w.seconds;
+                    co.startedFrame = -1;
+                    break;
+                case WaitForEndOfFrame _:
+                    co.waitEndOfFrame = true;
+                    break;
+                case AsyncOperation op:
+                    co.waitOperation = op;
+                    break;
+            }
         }
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal IEnumerator routine;
         internal bool done;
         internal float resumeAt;
         internal bool waitEndOfFrame;
         internal AsyncOperation waitOperation;
-        internal Coroutine waitCoroutine;
         internal int startedFrame;
     }
 

@@ -11,13 +11,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private bool m_ActiveSelf = true;
 
-        public string tag = "Untagged";
-        public int layer;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -59,11 +52,6 @@ namespace UnityEngine
             bool before = activeInHierarchy;
             m_ActiveSelf = value;
             Engine.ActivationChanged(this, before);
-        }
-
-        public bool CompareTag(string value)
-        {
-            return tag == value;
         }
 
         public T AddComponent<T>() where T : Component
@@ -127,11 +115,6 @@ namespace UnityEngine
                 }
             }
             return default;
-        }
-
-        public static GameObject Find(string name)
-        {
-            return Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
     }
 }

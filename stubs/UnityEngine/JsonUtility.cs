@@ -61,13 +61,13 @@ namespace UnityEngine
             }
             catch (JsonException e)
             {
-                throw new ArgumentException("JSON parse error: " + e.Message, e);
+                throw new ArgumentException("Not JSON: " + e.Message, e);
             }
             using (doc)
             {
                 if (doc.RootElement.ValueKind != JsonValueKind.Object)
                 {
-                    throw new ArgumentException("JSON must represent an object type.");
+                    throw new ArgumentException("The JSON text is not an object, so it fills no fields.");
                 }
                 ReadInto(doc.RootElement, objectToOverwrite, 0);
             }

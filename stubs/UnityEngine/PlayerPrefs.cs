@@ -1,4 +1,4 @@
-// Stand-in for the engine's PlayerPrefs: keys with string, int or float values, kept in memory
+// Stand-in for the engine's PlayerPrefs: keys with string values, kept in memory
 // and written by Save (and on quit) to a file under Application.persistentDataPath.
 using System.Collections.Generic;
 using System.IO;
@@ -29,27 +29,11 @@ namespace UnityEngine
 
         public static void DeleteKey(string key) => values.Remove(key);
 
-        public static void DeleteAll() => values.Clear();
-
         public static void SetString(string key, string value) => values[key] = JsonSerializer.SerializeToElement(value ?? string.Empty);
 
         public static string GetString(string key, string defaultValue = "")
         {
             return values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
-        }
-
-        public static void SetInt(string key, int value) => values[key] = JsonSerializer.SerializeToElement(value);
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value) => values[key] = JsonSerializer.SerializeToElement(value);
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
         }
     }
 }

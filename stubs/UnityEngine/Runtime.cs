@@ -12,9 +12,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime => deltaTime;
-        public static float unscaledTime => time;
-        public static float realtimeSinceStartup => time;
-        public static float timeScale = 1f;
         public static int frameCount { get; private set; }
 
         internal static void Reset()
@@ -22,7 +19,6 @@ namespace UnityEngine
             time = 0;
             deltaTime = 0;
             frameCount = 0;
-            timeScale = 1f;
         }
 
         internal static void Advance(float dt)
@@ -41,12 +37,9 @@ namespace UnityEngine
         public static void Log(object message) => Write("", message);
         public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("warning: ", message);
         public static void LogError(object message) => Write("error: ", message);
-        public static void LogError(object message, Object context) => Write("error: ", message);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => Write("warning: ", string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write("error: ", string.Format(format, args));
 
         public static void LogException(Exception exception)
         {
@@ -62,12 +55,8 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        WindowsPlayer,
-        OSXPlayer,
         LinuxPlayer,
-        WebGLPlayer,
-        Android,
-        IPhonePlayer
+        WebGLPlayer
     }
 
     public static class Application
@@ -98,8 +87,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The screen keeps its state: the desktop's native resolution, the window size and the
-    /// full-screen flag.
+    /// The screen keeps its state: the desktop's native resolution and the full-screen flag.
     /// </summary>
     public static class Screen
     {
@@ -107,21 +95,15 @@ namespace UnityEngine
         public const int NativeHeight = 1080;
 
         public static Resolution currentResolution => new Resolution { width = NativeWidth, height = NativeHeight };
-        public static int width { get; private set; }
-        public static int height { get; private set; }
         public static bool fullScreen { get; set; }
 
         internal static void Reset()
         {
-            width = NativeWidth;
-            height = NativeHeight;
             fullScreen = true;
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            Screen.width = width;
-            Screen.height = height;
             fullScreen = fullscreen;
         }
     }
@@ -135,28 +117,14 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
-        Backspace,
-        Tab,
-        Return,
         Escape,
-        Space,
-        Alpha0,
         Alpha1,
         Alpha2,
         Alpha3,
         Alpha4,
         Alpha5,
         Alpha6,
-        Alpha7,
-        Alpha8,
-        Alpha9,
-        LeftArrow,
-        RightArrow,
-        UpArrow,
-        DownArrow,
-        Mouse0,
-        Mouse1
+        Alpha7
     }
 
     /// <summary>
@@ -176,8 +144,6 @@ namespace UnityEngine
         public static void MoveMouse(Vector3 position) => mousePosition = position;
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKey(KeyCode key) => down.Contains(key);
-        public static bool GetMouseButtonDown(int button) => down.Contains(button == 0 ? KeyCode.Mouse0 : KeyCode.Mouse1);
 
         internal static void BeginFrame()
         {

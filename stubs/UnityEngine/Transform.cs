@@ -20,11 +20,7 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public Transform root => m_Parent == null ? this : m_Parent.root;
-
         public int childCount => children.Count;
-
-        public Transform GetChild(int index) => children[index];
 
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
@@ -65,8 +61,6 @@ namespace UnityEngine
             m_Parent = null;
         }
 
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null)
@@ -77,10 +71,6 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Mathf.Clamp(index, 0, list.Count), this);
         }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public Transform Find(string path)
         {
@@ -94,18 +84,6 @@ namespace UnityEngine
                 }
             }
             return current;
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent)
-            {
-                if (t == other)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         public Quaternion rotation
@@ -134,8 +112,6 @@ namespace UnityEngine
             set { localRotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 forward => rotation * Vector3.forward;
-
         public Vector3 TransformPoint(Vector3 point)
         {
             return position + rotation * Vector3.Scale(lossyScale, point);
@@ -147,11 +123,6 @@ namespace UnityEngine
             Vector3 s = lossyScale;
             return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
         }
-
-        public void LookAt(Transform target)
-        {
-            rotation = Quaternion.LookRotation(target.position - position);
-        }
     }
 
     /// <summary>
@@ -161,8 +132,7 @@ namespace UnityEngine
     {
         public Vector2 anchoredPosition;
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
+        public Rect rect => new Rect(0, 0, sizeDelta.x, sizeDelta.y);
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the engine's VideoClip asset (UnityEngine.Video): a named clip with its length,
-// frame count and frame rate. The host makes clips with the stand-in-only constructor.
+// Stand-in for the engine's VideoClip asset (UnityEngine.Video): a named clip with its frame count
+// and frame rate. The host makes clips with the stand-in-only constructor.
 namespace UnityEngine.Video
 {
     public class VideoClip : Object
@@ -15,7 +15,5 @@ namespace UnityEngine.Video
         public double frameRate { get; }
 
         public ulong frameCount { get; }
-
-        public double length => frameRate > 0 ? frameCount / frameRate : 0;
     }
 }
