@@ -17,6 +17,10 @@ namespace TMPro
             [SerializeField]
             private string m_Text;
 
+            public OptionData()
+            {
+            }
+
             public OptionData(string text)
             {
                 m_Text = text;
@@ -59,6 +63,11 @@ namespace TMPro
         {
             get { return m_Value; }
             set { Set(value, true); }
+        }
+
+        public void SetValueWithoutNotify(int input)
+        {
+            Set(input, false);
         }
 
         public void AddOptions(List<string> options)
