@@ -95,6 +95,9 @@ namespace Tests
             string rows = Positions + "/rowsContainer/row(Clone)#";
             Run(host, "click " + Phrases + "/btnReturn", "wait 1", "pick " + rows + "0/dropPosition 1", "pick " + rows + "1/dropPosition 3");
             Assert.Contains("row(Clone)#1 \"John: 4\"", Host.Show(Positions));
+            // Back once more: the rows keep the order the kids were chosen in.
+            Run(host, "click " + Positions + "/btnContinue", "wait 1", "click " + Phrases + "/btnReturn", "wait 1");
+            Assert.Contains("row(Clone)#1 \"John: 4\"", Host.Show(Positions));
             Run(host, "click " + Positions + "/btnContinue", "wait 1");
             Assert.Equal("Κουζίνα", host.Scene.Holder.GetSceneName());
             Assert.Contains("sceneImage (scene_4)", Host.Show(Phrases + "/preview"));

@@ -78,7 +78,7 @@ namespace Tool
 
                 kids = new List<CharacterData>();
                 kidPositions = new List<int>();
-                foreach (jCharacterPosition pos in stored.OrderBy(p => p.scene_position))
+                foreach (jCharacterPosition pos in stored)
                 {
                     CharacterData kid = storedKids.Find(d => d.ID == pos.character_id);
                     if (kid != null && !kids.Contains(kid))
