@@ -164,6 +164,8 @@ public class Character : MonoBehaviour
             facial_expression = 0;
             facial_expression_weight = 0;
             targetToLook = null;
+            // A turn still running would end by showing the cleared bubble.
+            m_transform.DOKill();
             ataka_text = string.Empty;
             isThinking = false;
             dialogueText.text = string.Empty;
@@ -327,7 +329,6 @@ public class Character : MonoBehaviour
 
         targetToLook = lookTarget;
         Vector3 lookPos = m_transform.localEulerAngles;
-        Vector3 targetPos = lookTarget.localEulerAngles;
 
         Vector3 dir = (lookTarget.position - m_transform.position).normalized;
         targetRotation = Quaternion.LookRotation(dir);
@@ -336,10 +337,10 @@ public class Character : MonoBehaviour
         targetRotation.x = 0;
         targetRotation.z = 0;
 
-        float rotAmount = Mathf.Abs(lookPos.y - targetRotation.eulerAngles.y);
-        // The turn animation is picked by comparing this character's local yaw with the target
-        // transform's own local yaw.
-        if (lookPos.y > targetPos.y)
+        // The turn the short way round, in degrees between -180 and 180; below 0 is a turn left.
+        float rotAngle = Mathf.DeltaAngle(lookPos.y, targetRotation.eulerAngles.y);
+        float rotAmount = Mathf.Abs(rotAngle);
+        if (rotAngle < 0)
         {
             animatorController.TurnLeft();
         }
@@ -369,7 +370,7 @@ public class Character : MonoBehaviour
     [ContextMenu("Look Left")]
     public void LookLeft()
     {
-        if (m_transform.localEulerAngles.y <= -50)
+        if (Mathf.DeltaAngle(0, m_transform.localEulerAngles.y) <= -50)
         {
             return;
         }
@@ -381,7 +382,7 @@ public class Character : MonoBehaviour
     [ContextMenu("Look Right")]
     public void LookRight()
     {
-        if (m_transform.localEulerAngles.y >= 50)
+        if (Mathf.DeltaAngle(0, m_transform.localEulerAngles.y) >= 50)
         {
             return;
         }

@@ -101,8 +101,16 @@ public class VRLoadJsonFile : MonoBehaviour
         {
             string jsonStr = File.ReadAllText(iFilePath);
 
-            // Invalid JSON makes FromJson throw, which ends Start before any later files are read.
-            Scenario iTest = JsonUtility.FromJson<Scenario>(jsonStr);
+            Scenario iTest;
+            try
+            {
+                iTest = JsonUtility.FromJson<Scenario>(jsonStr);
+            }
+            catch (System.ArgumentException)
+            {
+                // A file that is not valid JSON gets no list item; the later files are still read.
+                continue;
+            }
 
             if (iTest != null)
             {

@@ -323,8 +323,8 @@ namespace Tests
             Assert.Contains("dialogueText \"Look at me\"", Host.Show("World/Kid_BOY_1"));
             Assert.Equal(Object.FindObjectOfType<LookAtTarget>().transform, nick.targetToLook);
 
-            // Nick stands 270 degrees of yaw away for John, a 2.7 s turn at 100 degrees a second.
-            Run(host, "click " + Preview + "/btnPreviewNext", "wait 2.5");
+            // Nick stands 90 degrees of yaw to John's left, a 0.9 s turn at 100 degrees a second.
+            Run(host, "click " + Preview + "/btnPreviewNext", "wait 0.5");
             Assert.StartsWith("not on screen", Host.Show("World/Kid_BOY_2/dialogueBox"));
             Run(host, "wait 0.5");
             Assert.Contains("dialogueText \"Nick, hello\"", Host.Show("World/Kid_BOY_2"));

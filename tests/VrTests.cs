@@ -109,7 +109,7 @@ namespace Tests
         public void SplashThenACardForEachFileWithAScenarioId()
         {
             Host host = Start(1, ("template_en.json", File.ReadAllText(Path.Combine(Data.Folder, "Templates", "template_en.json"))),
-                ("no_id.json", "{\"scenarioID\":\"\",\"scene\":{\"scene_id\":\"1\"}}"));
+                ("no_id.json", "{\"scenarioID\":\"\",\"scene\":{\"scene_id\":\"1\"}}"), ("broken.json", "{\"scenarioID\":"));
             Assert.True(OnScreen("Splash/splashScreen/logo"));
             Assert.False(OnScreen("Start/canvasStart"));
 

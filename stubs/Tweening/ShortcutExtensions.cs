@@ -1,13 +1,19 @@
 // Stand-in for the tweening asset's shortcut extensions (DG.Tweening): DOFade on a CanvasGroup's
 // alpha and on a SpriteRenderer's colour alpha, DOLocalMove on a Transform's local position,
 // DOLocalRotate (to Euler angles, along the shortest way) and DOLocalRotateQuaternion on its
-// local rotation. See Tween.cs for how the tweens run.
+// local rotation, and DOKill. See Tween.cs for how the tweens run.
 using UnityEngine;
 
 namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
+        /// <summary>Stops the running tweens of that target where they are, without completing them.</summary>
+        public static int DOKill(this Component target)
+        {
+            return Tween.Kill(target);
+        }
+
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
         {
             float start = 0f;
@@ -45,7 +51,7 @@ namespace DG.Tweening
                 () =>
                 {
                     start = target.localRotation.eulerAngles;
-                    change = new Vector3(ShortestAngle(start.x, endValue.x), ShortestAngle(start.y, endValue.y), ShortestAngle(start.z, endValue.z));
+                    change = new Vector3(Mathf.DeltaAngle(start.x, endValue.x), Mathf.DeltaAngle(start.y, endValue.y), Mathf.DeltaAngle(start.z, endValue.z));
                 },
                 part => target.localRotation = Quaternion.Euler(part >= 1f ? endValue : start + change * part));
         }
@@ -56,21 +62,6 @@ namespace DG.Tweening
             return new Tweener(target, duration,
                 () => start = target.localRotation,
                 part => target.localRotation = part >= 1f ? endValue : Quaternion.Slerp(start, endValue, part));
-        }
-
-        /// <summary>The turn from one angle to another, in degrees, between -180 and 180.</summary>
-        private static float ShortestAngle(float from, float to)
-        {
-            float delta = (to - from) % 360f;
-            if (delta > 180f)
-            {
-                delta -= 360f;
-            }
-            else if (delta <= -180f)
-            {
-                delta += 360f;
-            }
-            return delta;
         }
     }
 }

@@ -4,6 +4,7 @@
 // at the end it sets the final value exactly and runs OnComplete. A tween whose target has been
 // destroyed is dropped silently; a tween of 0 duration completes on the next frame.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -26,6 +27,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
+        private static readonly List<Tween> s_Running = new List<Tween>();
         private readonly Object m_Target;
         private readonly float m_Duration;
         private float m_Elapsed;
@@ -38,6 +40,7 @@ namespace DG.Tweening
             m_Target = target;
             m_Duration = Math.Max(0f, duration);
             m_Active = true;
+            s_Running.Add(this);
             Engine.OnFrame += Step;
         }
 
@@ -45,6 +48,14 @@ namespace DG.Tweening
         {
             m_OnComplete = action;
             return this;
+        }
+
+        /// <summary>Stops the running tweens of that target without completing them; gives how many.</summary>
+        internal static int Kill(Object target)
+        {
+            List<Tween> killed = s_Running.FindAll(t => ReferenceEquals(t.m_Target, target));
+            killed.ForEach(t => t.Stop());
+            return killed.Count;
         }
 
         /// <summary>Reads the start value, on the tween's first frame.</summary>
@@ -92,6 +103,7 @@ namespace DG.Tweening
         private void Stop()
         {
             m_Active = false;
+            s_Running.Remove(this);
             Engine.OnFrame -= Step;
         }
     }
