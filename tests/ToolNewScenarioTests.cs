@@ -332,5 +332,89 @@ namespace Tests
             Vector3 toNick = nick.transform.position - john.transform.position;
             Assert.True(Vector3.Distance(john.transform.rotation * Vector3.forward, toNick.normalized) < 0.14f);
         }
+
+        [Fact]
+        public void ADraftClosedBeforeTheKidsOpensItsPhrasePanel()
+        {
+            string folder = Scenes.NewRunFolder();
+            Host host = Run(Scenes.Start("tool", folder), "wait 12", "click " + Menu + "/btnNewScenario",
+                "type " + Input + "/inputDialogueTitle At the canteen", "type " + Input + "/inputDialogueDescription Kids share their lunch",
+                "click " + Input + "/btnGoToSelectScene", "wait 1", "click " + Area + "/btnGoToSelectCharacters", "wait 1");
+            // The window is closed on the kids step: the draft is kept without kids.
+            host.Run(new StringReader(""));
+
+            host = Run(Scenes.Start("tool", folder), "wait 12", "click " + Menu + "/btnEditScenario", "click Tool/animLoadPanel/panelLoad/btnLoadTempSaved", "wait 1",
+                "click Tool/panelTempSaved/containerTempSaveds/TemplateDialogueItem(Clone)/btnLoadScenario", "wait 2", "click " + Phrases + "/btnAddFirstPhrase");
+            Assert.Contains("kidName [input, locked: \"\"]", Host.Show(NewPhrase));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AKidRenamedAfterAPhraseSpeaksTheNextOneByTheNewName()
+        {
+            Host host = ToPhrases("Nick", "John");
+            AddPhrase(host, 0, "Hello");
+            Run(host, "click " + Phrases + "/btnReturn", "wait 1", "click " + Positions + "/btnReturn", "wait 1", "type " + Kid(0) + "/inputName Tom",
+                "click " + Kids + "/btnGoToSelectCharactersPositions", "click " + Positions + "/btnContinue", "wait 1", "click " + Phrases + "/btnAddNextPhrase");
+            Assert.Contains("kidName [input, locked: \"Tom\"]", Host.Show(NewPhrase));
+
+            Run(host, "type " + NewPhrase + "/inputPhraseText Hi from Tom", "click " + NewPhrase + "/btnAddAtakaToDialogue", "wait 0.5");
+            Assert.Contains("textKidName \"Tom\"", Host.Show(Item(1)));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void APhraseOfADroppedKidOpensOnTheFirstKidForEditing()
+        {
+            Host host = ToPhrases("Nick", "John", "Mary");
+            AddPhrase(host, 0, "Hello");
+            AddPhrase(host, 2, "I am Mary");
+            Run(host, "click " + Phrases + "/btnReturn", "wait 1", "click " + Positions + "/btnReturn", "wait 1", "click " + Kid(2) + "/btnSelect",
+                "click " + Kids + "/btnGoToSelectCharactersPositions", "click " + Positions + "/btnContinue", "wait 1", "click " + Item(1) + "/hoverButtons/btnEdit");
+            string panel = Host.Show(NewPhrase);
+            Assert.Contains("kidName [input, locked: \"Nick\"]", panel);
+            Assert.Contains("inputPhraseText [input: \"I am Mary\"]", panel);
+
+            Run(host, "pick " + NewPhrase + "/scrollSnapKids 1", "click " + NewPhrase + "/btnAddAtakaToDialogue", "wait 0.5");
+            Assert.Contains("textKidName \"John\"", Host.Show(Item(1)));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void ANewBranchSharesOnlyTheMainPhrasesUpToItsStart()
+        {
+            Host host = ToPhrases("Nick", "John");
+            AddPhrase(host, 0, "One");
+            AddPhrase(host, 1, "Two");
+            Branch(host, 0);
+            AddPhrase(host, 1, "In B");
+            Run(host, "click " + Tabs + "/tab0/btnTab", "wait 0.5");
+            AddPhrase(host, 0, "Three");
+
+            Branch(host, 2, "btnAddAlternative1");
+            string c = Host.Show(Phrases);
+            Assert.Contains("dialogueLabel \"Εναλλακτική Γ\"", c);
+            Assert.Contains("textPhrase \"Three\"", c);
+            Assert.DoesNotContain("In B", c);
+        }
+
+        [Fact]
+        public void WithEveryTabInUseNoFurtherBranchIsOffered()
+        {
+            Host host = ToPhrases("Nick", "John");
+            AddPhrase(host, 0, "One");
+            AddPhrase(host, 1, "Two");
+            for (int i = 0; i < 7; i++)
+            {
+                Branch(host, 0, "btnAddAlternative" + i);
+            }
+            AddPhrase(host, 1, "In Θ");
+            Assert.Contains("textTab \"Θ\"", Host.Show(Tabs + "/tab7"));
+            Assert.StartsWith("not on screen", Host.Show(Tabs + "/btnAddAlternative7"));
+
+            Run(host, "click " + Phrases + "/btnReturn", "wait 1", "click " + Positions + "/btnContinue", "wait 1");
+            Assert.StartsWith("not on screen", Host.Show(Tabs + "/btnAddAlternative7"));
+            Assert.Empty(Engine.Errors);
+        }
     }
 }

@@ -380,9 +380,9 @@ namespace Tool
 
             CharactersController.Instance.CharacterSpeakAtaka(previewAtaka);
 
-            // For ataka_id 12 the key is "/ataka_id_12". The scenario part is the scenario ID
+            // For ataka_id 12 the key is "ataka_id_12". The scenario part is the scenario ID
             // followed by "/" and the current language.
-            var key = "/ataka_id_" + previewAtaka.ataka_id;
+            var key = "ataka_id_" + previewAtaka.ataka_id;
             var scenario = ToolScenarioCreationHolder.Instance.GetCurrentScenario.scenarioID + "/" + LocalizationManager.Instance.LanguageNow;
             Eventer.OnPhraseStarted?.Invoke(key, scenario);
         }
@@ -490,8 +490,8 @@ namespace Tool
                 }
 
                 // The add-alternative button shown is the one at index createdNodes.Count - 1,
-                // which sits next to the last existing node tab.
-                if (currentDialogueNodeIndex <= tabsAddAlternatives.Count) tabsAddAlternatives[createdNodes.Count - 1].gameObject.SetActive(true);
+                // which sits next to the last existing node tab; with every tab in use there is none.
+                if (createdNodes.Count < tabsAddAlternatives.Count) tabsAddAlternatives[createdNodes.Count - 1].gameObject.SetActive(true);
             }
             else
             {
@@ -550,7 +550,7 @@ namespace Tool
                     tabsAlternativeBackrounds[t].SetActive(t < createdNodes.Count);
                 }
 
-                if (currentDialogueNodeIndex <= tabsAddAlternatives.Count) tabsAddAlternatives[createdNodes.Count - 1].gameObject.SetActive(true);
+                if (createdNodes.Count < tabsAddAlternatives.Count) tabsAddAlternatives[createdNodes.Count - 1].gameObject.SetActive(true);
                 btnAddNextPhrase.gameObject.SetActive(true);
             }
             else if (createdNodes.Count == 1)
@@ -687,10 +687,10 @@ namespace Tool
 
         void NewNodeCreation(int atakaID)
         {
-            // These lines are collected before currentDialogueNodeIndex changes. Every line with
-            // an ID up to and including the chosen one becomes the shared opening of the new
-            // branch.
-            var _startTempAtakes = allAtakes.FindAll((b) => b.ID <= atakaID);
+            // These lines are collected before currentDialogueNodeIndex changes. Every line of the
+            // current node with an ID up to and including the chosen one becomes the shared
+            // opening of the new branch.
+            var _startTempAtakes = allAtakes.FindAll((b) => b.BelongsToNode(currentDialogueNodeIndex) && b.ID <= atakaID);
 
             // The node ID comes from the dialogue's first free ID rather than from
             // createdNodes.Count.

@@ -46,7 +46,7 @@ namespace Tool
                     callback.Invoke(null);
                     return;
                 }
-                string clipPath = GetAudioPath(filename, foldername, audioMode, fromResources);
+                string clipPath = GetAudioPath(filename, foldername, audioMode, true);
                 Debug.LogWarning(clipPath);
                 // Even in file mode, a Resources copy is tried first and used if found.
                 AudioClip clip = Resources.Load<AudioClip>(clipPath);
@@ -115,8 +115,9 @@ namespace Tool
                     // data/multimedia/audios/click. File paths keep it.
                     return fromResources ? $"{GetPath_ForAudios(true)}{filename.WithNoExtension()}" : $"{GetPath_ForAudios()}{filename}";
                 case EnumsHolder.AudioFileMode.VOICE:
-                    // Only the Resources voice path includes foldername.
-                    return fromResources ? $"{GetPath_ForVoices(foldername, true)}/{filename.WithNoExtension()}" : $"{GetPath_ForVoices(foldername, false)}{filename}";
+                    // Only the Resources voice path includes foldername. Without one the folder
+                    // path ends in a slash, which is trimmed so the two parts meet with one.
+                    return fromResources ? $"{GetPath_ForVoices(foldername, true).TrimEnd('/')}/{filename.WithNoExtension()}" : $"{GetPath_ForVoices(foldername, false)}{filename}";
                 default:
                     // An unknown mode gives an empty path.
                     return string.Empty;

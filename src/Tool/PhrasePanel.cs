@@ -147,9 +147,8 @@ namespace Tool
                 Debug.Log(anim.ToString());
 
                 _character.animatorController.ChangeFacialExpression(anim);
-                // The preview resets to 0.9 on every face change, regardless of the slider;
-                // facialWeightNow and the slider keep their own value until the slider moves.
-                _character.animatorController.ApplyFacialWeight(0.9f);
+                // The preview keeps the slider's weight, the one the phrase is saved with.
+                _character.animatorController.ApplyFacialWeight(facialWeightNow);
             }
         }
 
@@ -182,13 +181,14 @@ namespace Tool
 
             DeactivateInputField();
 
-            // The name is only set when items exist, but the camera move and currPage below still
-            // index the list, so a page change on an empty list throws.
+            // The name and the camera follow the page only when items exist; on an empty list
+            // (a draft loaded before any kids were chosen) only currPage is kept.
             if (kidItemClasses.Count > 0)
                 SetKidName(kidItemClasses[page].data.character_name);
 
             currPage = page;
-            CharactersController.Instance.MoveCameraToKid(kidItemClasses[page].data.ID);
+            if (kidItemClasses.Count > 0)
+                CharactersController.Instance.MoveCameraToKid(kidItemClasses[page].data.ID);
         }
 
         private void ShowPanelAsNew()
@@ -196,7 +196,8 @@ namespace Tool
             panelNewPhrase.SetActive(true);
             inputPhraseText.text = string.Empty;
             // The page change is what triggers ScrollSnapKids_onPageChange, which fills the name
-            // field and moves the camera; if the panel is already on page 0 nothing is refreshed.
+            // field and moves the camera; if the panel is already on page 0 nothing is refreshed
+            // (a rebuild of the kids resets currPage, so new items are always shown).
             scrollSnapKids.ChangePage(0);
 
             animBodyIndex = 0;
@@ -219,9 +220,9 @@ namespace Tool
             Eventer.OnDropLookSelect.Invoke(toLookIndex);
 
             KidItemAtaka kid = kidItemClasses.Find(b => b.data.ID == ataka.CharacterID);
-            // Find returns null when no item has the phrase's CharacterID, and kid.pageIndex then
-            // throws.
-            scrollSnapKids.ChangePage(kid.pageIndex);
+            // Find returns null when no item has the phrase's CharacterID (its kid was dropped
+            // from the scenario); the panel then opens on the first kid, as a new phrase does.
+            scrollSnapKids.ChangePage(kid ? kid.pageIndex : 0);
 
             facialWeightNow = ataka.facial_expression_weight;
             // SetValueWithoutNotify keeps GetFacialWeight from firing, so the loaded weight is not
@@ -345,6 +346,9 @@ namespace Tool
                 }
                 kidItemClasses.Clear();
             }
+            // No page of the new items is shown yet, so the next page change, page 0 included,
+            // fills the name field and moves the camera.
+            currPage = -1;
 
             for (int i = 0; i < _selectedKids.Count; i++)
             {
