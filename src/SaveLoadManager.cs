@@ -97,9 +97,7 @@ public class SaveLoadManager : MonoBehaviour
 			{
 				Debug.Log("Saved to: " + tempPath.Replace("/", "\\"));
 			}
-			callback(true, "Saved to: " + tempPath.Replace("/", "\\"));
-			// Runs only after the callback returns without throwing, and remembers the folder of
-			// the last successful save.
+			// Remembers the folder of the last successful save.
 			PlayerPrefs.SetString("path", Path.GetDirectoryName(tempPath));
 		}
 		catch (Exception ex)
@@ -110,6 +108,9 @@ public class SaveLoadManager : MonoBehaviour
 				Debug.LogWarning("Error: " + ex.Message);
 			}
 			callback(false, ex.Message);
+			return;
 		}
+		// The callback runs once, outside the try, so its own exception is not taken for a failed save.
+		callback(true, "Saved to: " + tempPath.Replace("/", "\\"));
 	}
 }

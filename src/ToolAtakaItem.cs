@@ -30,6 +30,8 @@ public class ToolAtakaItem : MonoBehaviour
 	public jAtaka atakaClass;
 	public Transform parentContainer;
 	public List<Image> imgColors = new List<Image>();
+	// The blank placeholders of this card's row in the other columns (empty mode).
+	public List<GameObject> nullItems = new List<GameObject>();
 
 	private RectTransform m_rect;
 	bool hasInited;
@@ -76,6 +78,11 @@ public class ToolAtakaItem : MonoBehaviour
 		ToolEvents.OnDisableAtakesButtonSelectForNode -= OnDisableAtakesButtonSelectForNode;
 		btnEdit.onClick.RemoveAllListeners();
 		btnSelectForNodeStart.onClick.RemoveAllListeners();
+	}
+
+	private void OnDestroy()
+	{
+		nullItems.ForEach(b => Destroy(b));
 	}
 
 	/// <summary>
@@ -157,9 +164,8 @@ public class ToolAtakaItem : MonoBehaviour
 					}
 
 
-					// This indexes without a bounds check, so the target must fall inside the
-					// position list.
-					jCharacterPosition char_pos = list[tempID];
+					// A target past the position list finds no position.
+					jCharacterPosition char_pos = tempID < list.Count ? list[tempID] : null;
 					if (char_pos != null)
 					{
 						int characterID = char_pos.character_id;

@@ -311,6 +311,17 @@ public class ToolDialogueCreation : MonoBehaviour
         btnDeleteCurrentNode.onClick.AddListener(DeleteNode);
     }
 
+    void OnDestroy()
+    {
+        ToolEvents.OnReturnToMenu -= ResetData;
+        ToolEvents.OnAtakaEdit -= EditAtaka;
+        Eventer.OnScenarioSaved -= OnScenarioSaved;
+        Eventer.OnLanguageChanged -= OnLanguageChanged;
+
+        Eventer.OnDialogueNodeSelected -= OnDialogueNodeSelected;
+        ToolEvents.OnAtakaNodeStartSelected -= OnAtakaNodeStartSelected;
+    }
+
     void CheckShowButtonCreatNewNode()
     {
         
@@ -544,13 +555,13 @@ public class ToolDialogueCreation : MonoBehaviour
         panelNewAtaka.SetActive(false);
         panel.SetActive(false);
 
-        List<string> kidNames = CharacterSelection.Instance.GetKidNamesWithPosOrder(out List<int> characterPositions,
-            out List<int> characterSkins);
+        List<string> kidNames = CharacterSelection.Instance.GetKidNamesWithPosOrder(out List<int> characterSkins,
+            out List<int> characterPositions);
         // Custom names stored in the dialogue take precedence. Otherwise the selection-screen
         // names are written into the dialogue so the later lookups by name match.
         if (currentDialogue.HasCustomNames)
         {
-            kidNames = currentDialogue.GetNamesPositionOrdered(out characterPositions, out List<int> customSkinOrder);
+            kidNames = currentDialogue.GetNamesPositionOrdered(out List<int> customSkinOrder, out characterPositions);
         }
         else
         {
@@ -832,10 +843,13 @@ public class ToolDialogueCreation : MonoBehaviour
         cameraDialogueKids.SetActive(true);
         infoDialogueDescription.SetActive(false);
         var sceneIndex = ToolScenarioCreationHolder.Instance.GetSceneID();
-        // The nodes (and their tabs) stay from an earlier pass through the description.
-        currentDialogue = new jDialogue { nodes = currentDialogue.nodes };
-        // The dialogue ID is the scene ID plus a timestamp, for example "3_<timestamp>".
-        currentDialogue.dialogue_id = sceneIndex + "_" + TimeUtilities.GetTimeStamp();
+        // The nodes (and their tabs) and the ID stay from an earlier pass through the description.
+        currentDialogue = new jDialogue { nodes = currentDialogue.nodes, dialogue_id = currentDialogue.dialogue_id };
+        // A new dialogue's ID is the scene ID plus a timestamp, for example "3_<timestamp>".
+        if (currentDialogue.dialogue_id.IsNull())
+        {
+            currentDialogue.dialogue_id = sceneIndex + "_" + TimeUtilities.GetTimeStamp();
+        }
         // A new dialogue always starts from phrase "1".
         currentDialogue.first_ataka_id = "1";
 
@@ -940,7 +954,7 @@ public class ToolDialogueCreation : MonoBehaviour
         {
             string kidName = ToolScenarioCreationHolder.Instance.GetCharacterNameFromId(ataka.CharacterID);
             // A phrase's column is found from its character's position in the name list. A name
-            // missing from the list gives -1 and therefore a null parent.
+            // missing from the list gives -1 and therefore a null parent, and no card in this view.
             var id = stringOptions.IndexOf(kidName);
 
             Transform parent = IsStoryView ? commonContainer.transform : GetKidAtakesContainer(id);
@@ -948,6 +962,7 @@ public class ToolDialogueCreation : MonoBehaviour
             if (parent == null)
             {
                 Debug.LogWarning("NULL parent for new ataka - Character ID invalid!");
+                continue;
             }
 
             var atakaItem = Instantiate(atakaItemPrefab, parent).GetComponent<ToolAtakaItem>();
@@ -1497,7 +1512,7 @@ public class ToolDialogueCreation : MonoBehaviour
         atakaItems.Add(atakaItem);
 
         // In empty mode the other characters' columns get a blank placeholder, so every phrase
-        // occupies one row in each column.
+        // occupies one row in each column. The card keeps its placeholders and they go with it.
         if (modeEmptyAtakes)
         {
             // fill other kids with empty atakes
@@ -1516,7 +1531,7 @@ public class ToolDialogueCreation : MonoBehaviour
                         continue;
                     }
 
-                    Instantiate(atakaItemNullPrefab, parent);
+                    atakaItem.nullItems.Add(Instantiate(atakaItemNullPrefab, parent).gameObject);
                 }
             }
         }

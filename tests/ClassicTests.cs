@@ -1,7 +1,8 @@
 // The classic authoring flow (scene "classic") through the Player: the first screen; the jobs (a
 // new scenario from the area to a saved file, editing a saved one from the menu's list and from a
 // file and deleting it, quitting); then the rules they rest on: the refusals before and in the
-// phrases panel, the kids' columns, the phrase numbering, node deletion and a save that fails.
+// phrases panel, the kids' columns, the phrase numbering, node deletion, a save that fails and a
+// phrase of a kid not in the scenario.
 using System.IO;
 using System.Linq;
 using Crosstales.FB;
@@ -211,6 +212,10 @@ namespace Tests
                 "click " + Menu + "/btnLoadJsonFile", "file " + file);
             Assert.Equal(new[] { "Hungry?" }, Cards(1));
             Assert.Equal(new[] { "Very." }, Cards(2));
+            // Back to the description and on again: the dialogue keeps its ID.
+            Run(host, "click " + Phrases + "/btnEditDialogueDescription", "wait 1", "click " + Names + "/btnCreateAtakes",
+                "click " + Phrases + "/btnSaveScenarioDialogue", "cancel");
+            Assert.Equal("4_1", ToolScenarioCreationHolder.Instance.GetDialogue().dialogue_id);
 
             Run(host, "click " + Phrases + "/btnReturnFromAtakesToMenu", "click " + Popup + "/btnClosePanel",
                 "click " + Menu + "/btnEditScenario", "click " + Row + "/btnDelete");
@@ -370,6 +375,8 @@ namespace Tests
             Assert.Equal(string.Format(Warning("DeleteAtaka"), "2"), Popped());
             host.Execute("click " + Popup + "/btnDelete");
             Assert.Empty(Cards(2));
+            // The phrase's blank rows go with it.
+            Assert.DoesNotContain("atakaItemNull", Host.Show(Columns + "/kid_1_column"));
 
             host.Execute("click " + Columns + "/kid_2_column/btnNewAtaka");
             Assert.Contains("\"" + string.Format(Term("Phrase"), 2) + "\"", Host.Show(Form + "/textAtakaID"));
@@ -395,6 +402,7 @@ namespace Tests
             Assert.False(OnScreen(Tabs + "/tab(Clone)#1"));
             Assert.Equal(new[] { "one", "three" }, Cards(1));
             Assert.Equal(new[] { "two" }, Cards(2));
+            Assert.DoesNotContain("atakaItemNull", Host.Show(Columns));
             // What is saved: the main path only.
             host.Execute("click " + Phrases + "/btnSaveScenarioDialogue");
             Assert.Equal(new[] { "1", "2", "3" }, ToolScenarioCreationHolder.Instance.GetAtakes().Select(a => a.ataka_id));
@@ -424,6 +432,25 @@ namespace Tests
             host.Execute("file " + Path.Combine(run, "ok.json"));
             Assert.Equal(Warning("OnSuccessSaved"), Popped());
             Assert.Equal("one", JsonUtility.FromJson<Scenario>(File.ReadAllText(Path.Combine(run, "ok.json"))).atakes.Single().ataka_text);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void APhraseOfAKidOrLookNotInTheScenarioLeavesTheOthersShown()
+        {
+            string run = Scenes.NewRunFolder();
+            Host host = Start(run);
+            string file = Path.Combine(run, "kitchen.json");
+            Scenario s = SavedKitchen(file);
+            // Phrase 1 said by a kid who is not in the scenario; phrase 2 looking at a third kid.
+            s.atakes[0].CharacterID = (int)Kid.BOY_2;
+            s.atakes[1].lookAtTargetId = 4;
+            SaveLoadManager.Instance.SaveScenario(s, file, (ok, error) => Assert.True(ok, error));
+
+            Run(host, "click " + Menu + "/btnLoadJsonFile", "file " + file);
+            Assert.Null(Popped());
+            Assert.Empty(Cards(1));
+            Assert.Equal(new[] { "Very." }, Cards(2));
             Assert.Empty(Engine.Errors);
         }
     }
