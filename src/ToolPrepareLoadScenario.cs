@@ -31,12 +31,16 @@ public class ToolPrepareLoadScenario : MonoBehaviour
 
     void Start()
     {
-        // Subscribed in Start and removed in OnDisable, so re-enabling the object does not
-        // subscribe again.
-        Eventer.OnScenarioFileLoaded += LoadScenarioJson;
-        Eventer.OnLanguageChanged += OnLanguageChanged;
         // Called once directly so templates show before any language change event.
         OnLanguageChanged();
+    }
+
+    private void OnEnable()
+    {
+        // Subscribed on enable and removed in OnDisable, so re-enabling the object subscribes
+        // again.
+        Eventer.OnScenarioFileLoaded += LoadScenarioJson;
+        Eventer.OnLanguageChanged += OnLanguageChanged;
     }
 
     private void OnDisable()

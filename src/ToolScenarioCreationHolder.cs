@@ -283,9 +283,9 @@ public class ToolScenarioCreationHolder : MonoBehaviour
         if (int.TryParse(scenarioOnCreation.scene.scene_id, out int index))
         {
             // Scene ids start at 1 and sprites at 0: scene_id "3" gives sceneTextures[2]; "0"
-            // gives -1 and throws.
+            // gives -1 and no texture.
             index--;
-            if (index < sceneTextures.Count)
+            if (index >= 0 && index < sceneTextures.Count)
                 return this.sceneTextures[index];
         }
         return null;
@@ -293,8 +293,8 @@ public class ToolScenarioCreationHolder : MonoBehaviour
 
     public Sprite GetSceneTexture(int id)
     {
-        // Zero-based, unlike the method above; a negative id throws.
-        if (id < sceneTextures.Count)
+        // Zero-based, unlike the method above; a negative id gives no texture.
+        if (id >= 0 && id < sceneTextures.Count)
             return this.sceneTextures[id];
         return null;
     }

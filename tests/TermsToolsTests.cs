@@ -1,5 +1,5 @@
 // The editor's terms tools as the start runs them: the shipped JSON terms to a '#' CSV, a ';' CSV of
-// seven languages to terms, and line endings kept through the CSV and back.
+// seven languages to terms, a separator inside a quoted field, and line endings kept through the CSV and back.
 using System;
 using System.IO;
 using Player;
@@ -69,6 +69,17 @@ namespace Tests
             Assert.True(toTerms.GetText("TWO", out cLocalizedText[] texts));
             Assert.Equal("ένα\nδύο", texts[0].text);
             Assert.Equal("one\ntwo", texts[1].text);
+        }
+
+        [Fact]
+        public void CsvToTermsKeepsASeparatorInsideAQuotedField()
+        {
+            string csv = Path.GetTempFileName();
+            File.WriteAllText(csv, "HELLO;\"Γεια; τι κάνεις;\";\"Hello; how are you\";Merhaba\n");
+
+            Assert.Equal("1 terms read from " + csv + "\n" +
+                         "HELLO: GR=Γεια; τι κάνεις; | EN=Hello; how are you | TR=Merhaba | - | - | - | -\n",
+                Player("csv-to-terms", csv));
         }
     }
 }

@@ -332,5 +332,36 @@ namespace Tests
             Vector3 toNick = nick.transform.position - john.transform.position;
             Assert.True(Vector3.Distance(john.transform.rotation * Vector3.forward, toNick.normalized) < 0.14f);
         }
+
+        [Fact]
+        public void TheKidsPanelOpenedSoonAfterTheStartHasEachKidOnce()
+        {
+            Host host = Run(Scenes.Start("tool"), "wait 0.5",
+                "click " + Menu + "/btnNewScenario",
+                "type " + Input + "/inputDialogueTitle Canteen",
+                "type " + Input + "/inputDialogueDescription Lunch",
+                "click " + Input + "/btnGoToSelectScene", "wait 0.5",
+                "click " + Area + "/btnGoToSelectCharacters", "wait 3");
+            Assert.Equal(host.Scene.Holder.characterList.Count, Host.Find(Kids + "/buttonsContainer").transform.childCount);
+        }
+
+        [Fact]
+        public void DropdownsDisabledAndEnabledAgainStillShowTheChoice()
+        {
+            Host host = ToPhrases("Nick", "John");
+            foreach (Behaviour dropdown in new Behaviour[] { Object.FindObjectOfType<Tool.DropdownBody>(), Object.FindObjectOfType<Tool.DropdownFace>(), Object.FindObjectOfType<Tool.DropdownLook>() })
+            {
+                dropdown.enabled = false;
+                dropdown.enabled = true;
+            }
+            Run(host, "click " + Phrases + "/btnAddFirstPhrase",
+                "click " + NewPhrase + "/body/btnBodyDropdownShow", "click " + NewPhrase + "/body/DropPanel_Body/bodyValuesContainer/DropValue(Clone)#9/btnSelect",
+                "click " + NewPhrase + "/face/btnFaceDropdownShow", "click " + NewPhrase + "/face/DropPanel_Face/faceValuesContainer/DropValue(Clone)#1/btnSelect",
+                "click " + NewPhrase + "/look/btnLookDropdownShow", "click " + NewPhrase + "/look/DropPanel_Look/lookValuesContainer/DropValue(Clone)#2/btnSelect");
+            Assert.Contains("selected \"Γέλιο\"", Host.Show(NewPhrase + "/body"));
+            Assert.Contains("selected \"Χαρά\"", Host.Show(NewPhrase + "/face"));
+            Assert.Contains("selected \"Nick\"", Host.Show(NewPhrase + "/look"));
+            Assert.Empty(Engine.Errors);
+        }
     }
 }

@@ -1,6 +1,6 @@
 // The tool's save and load (scene "tool") through the Player: a scenario saved to a file and
-// loaded again in a fresh scene, a file that is not a scenario, a cancelled dialog, and deleting
-// a temporarily saved scenario.
+// loaded again in a fresh scene, a file that is not a scenario, a cancelled dialog, deleting
+// a temporarily saved scenario, a scenario with no area, and loading after the loader is enabled again.
 using System.IO;
 using System.Linq;
 using Player;
@@ -116,6 +116,34 @@ namespace Tests
             Assert.StartsWith("no such object", Host.Show(Saved));
             Assert.False(PlayerPrefs.HasKey("scenario_1_template_gr"));
             Assert.Empty(SaveLoadManager.Instance.LoadSavedScenarios());
+        }
+
+        [Fact]
+        public void AScenarioWithNoAreaLoadsWithoutASceneImage()
+        {
+            string folder = Scenes.NewRunFolder();
+            Host host = Start(folder);
+            string file = Path.Combine(folder, "no-area.json");
+            File.WriteAllText(file, Data.Template("gr").text.Replace("\"scene_id\": \"1\"", "\"scene_id\": \"0\""));
+            Run(host, "click " + Menu + "/btnEditScenario", "click " + Load + "/btnLoadFile", "file " + file, "wait 2");
+            Assert.StartsWith("not on screen", Host.Show(Popup));
+            Assert.Contains("sceneImage\n", Host.Show(Phrases + "/preview"));
+            Assert.Contains("textPhrase", Host.Show(Phrases));
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void TheLoaderDisabledAndEnabledAgainStillLoadsAFile()
+        {
+            string folder = Scenes.NewRunFolder();
+            Host host = Start(folder);
+            string file = Path.Combine(folder, "seat.json");
+            File.WriteAllText(file, Data.Template("gr").text);
+            ToolPrepareLoadScenario.Instance.enabled = false;
+            ToolPrepareLoadScenario.Instance.enabled = true;
+            Run(host, "click " + Menu + "/btnEditScenario", "click " + Load + "/btnLoadFile", "file " + file, "wait 2");
+            Assert.Equal("scenario_1_template_gr", host.Scene.Holder.GetCurrentScenario.scenarioID);
+            Assert.Contains("textPhrase", Host.Show(Phrases));
         }
     }
 }

@@ -55,14 +55,22 @@ namespace Tool
 
             foreach (var line in lines)
             {
-                // Removes all quotes, so separators inside quoted text still split the field.
-                // "(NL)" turns back into a newline, reversing JsonTermsToCsv.
-                var filteredLine = line
+                // A field that opens with a quote takes the following parts until its quotes pair
+                // up, so a separator inside quoted text stays in the text. The fields are then
+                // joined with '\0' for the steps below.
+                var fields = new List<string>();
+                foreach (var part in line.TrimStart().Split(separator))
+                {
+                    if (fields.Count > 0 && fields[^1].StartsWith('"') && fields[^1].Count(c => c == '"') % 2 == 1) { fields[^1] += separator + part; }
+                    else { fields.Add(part); }
+                }
+                // Removes all quotes. "(NL)" turns back into a newline, reversing JsonTermsToCsv.
+                var filteredLine = string.Join('\0', fields)
                                    .Replace("\"", "")
                                    .Replace("(NL)", "\n")
                                    .TrimStart()
                                    .TrimEnd()
-                                   .Split(separator);
+                                   .Split('\0');
                 
                 cTerm term = new cTerm();
                 term.info_key = filteredLine[0];

@@ -30,7 +30,7 @@ namespace Tool
         {
             // Buttons are built three seconds after start rather than immediately. A load or show
             // event arriving first rebuilds them through OnScenarioLoaded, which clears existing
-            // buttons beforehand.
+            // buttons beforehand and cancels this delayed build.
             Invoke(nameof(CreateButtons), 3);
 
             btnGoToSelectCharactersPositions.onClick.AddListener(TryToGoToSelectCharactersPositions);
@@ -65,6 +65,7 @@ namespace Tool
             // every button and keep stale selections.
             OnDataReset();
 
+            CancelInvoke(nameof(CreateButtons));
             CreateButtons();
             var selectedKids = ToolScenarioCreationHolder.Instance.GetScenarioCharacterDatas();
             if(selectedKids.Count > 0)

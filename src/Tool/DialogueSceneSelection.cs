@@ -119,7 +119,7 @@ namespace Tool
 
         /// <summary>
         /// Index 0 to 4 maps to scene_id "1" to "5". Any other index keeps the previous selection,
-        /// and if nothing was ever selected the name lookup below throws.
+        /// and if nothing was ever selected the name is left empty.
         /// </summary>
         public void SelectScene(int index)
         {
@@ -144,7 +144,7 @@ namespace Tool
                 SetToilets();
             }
 
-            textSceneName.text = sceneSelected.scene_name;
+            textSceneName.text = sceneSelected?.scene_name;
         }
 
         private void GoToSelectCharacters()

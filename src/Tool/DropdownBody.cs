@@ -33,18 +33,21 @@ namespace Tool
 
             CreateValues();
 
-            Eventer.OnDropBodySelected += OnDropBodySelected;
-            // Each new phrase starts with the first body entry shown as selected.
-            Eventer.OnNewPhrasePanelShow += ResetSelection;
-            Eventer.OnDropBodySelect += OnDropBodySelect;
-
             CloseDrop();
         }
 
         /// <summary>
-        /// Handlers are removed on disable but only added in Start, so re-enabling the object
-        /// leaves them unsubscribed.
+        /// Handlers are added on enable and removed on disable, so re-enabling the object
+        /// subscribes them again.
         /// </summary>
+        private void OnEnable()
+        {
+            Eventer.OnDropBodySelected += OnDropBodySelected;
+            // Each new phrase starts with the first body entry shown as selected.
+            Eventer.OnNewPhrasePanelShow += ResetSelection;
+            Eventer.OnDropBodySelect += OnDropBodySelect;
+        }
+
         private void OnDisable()
         {
             Eventer.OnDropBodySelected -= OnDropBodySelected;

@@ -34,12 +34,15 @@ namespace Tool
 
             CreateValues();
 
+            CloseDrop();
+        }
+
+        private void OnEnable()
+        {
             Eventer.OnDropFaceSelected += OnDropFaceSelected;
             // Each new phrase starts with the first face entry shown as selected.
             Eventer.OnNewPhrasePanelShow += ResetSelection;
             Eventer.OnDropFaceSelect += OnDropFaceSelect;
-
-            CloseDrop();
         }
 
         private void OnDisable()

@@ -30,6 +30,11 @@ namespace Tool
             btnLookDropdownShow.onClick.AddListener(OpenDrop);
             btnLookDropdownHide.onClick.AddListener(CloseDrop);
 
+            CloseDrop();
+        }
+
+        private void OnEnable()
+        {
             Eventer.OnDropLookSelected += OnDropLookSelected;
             // Two handlers subscribe to the same event, and ShowPanelAsNew was added first. With
             // the usual multicast order the list is rebuilt before ResetSelection picks entry 0.
@@ -42,8 +47,6 @@ namespace Tool
             // ResetSelection would fail before then.
             Eventer.OnSelectedCharactersRefreshValues += CreateValues;
             Eventer.OnScenarioLoaded += CreateValues;
-
-            CloseDrop();
         }
 
         private void OnDisable()

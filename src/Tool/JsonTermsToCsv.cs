@@ -51,13 +51,13 @@ namespace Tool
                 file.WriteLine("TERM_KEY" + separator + "GREEK" + separator + "ENGLISH");
                 for (int i = 0; i < terms.Count; i++)
                 {
-                    // Newlines are stored as "(NL)" so each term stays on one CSV line, and
-                    // CsvToJsonTerms restores them.
+                    // Newlines (also Windows ones) are stored as "(NL)" so each term stays on one
+                    // CSV line, and CsvToJsonTerms restores them.
                     keyname = terms[i].info_key.RemoveLineEndings();
                     // Assumes index 0 is Greek and index 1 is English, so every term needs at
                     // least two texts.
-                    greekValue = terms[i].info_text[0].text.Replace("\n", "(NL)");
-                    englishValue = terms[i].info_text[1].text.Replace("\n", "(NL)");
+                    greekValue = terms[i].info_text[0].text.Replace("\r\n", "\n").Replace("\n", "(NL)");
+                    englishValue = terms[i].info_text[1].text.Replace("\r\n", "\n").Replace("\n", "(NL)");
 
                     // Each row starts with a tab, which the CSV reader's TrimStart removes.
                     file.WriteLine("\t"

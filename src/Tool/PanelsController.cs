@@ -147,11 +147,11 @@ namespace Tool
         }
 
         /// <summary>
-        /// Reads the browser's current single-file data whatever the arguments say; a cancelled
-        /// dialog still raises the event with that data.
+        /// Reads the browser's current single-file data; a cancelled dialog loads nothing.
         /// </summary>
         private void onOpenFilesComplete(bool selected, string singleFile, string[] files)
         {
+            if (!selected) return;
             //load data from the file
             string data = FileBrowser.Instance.CurrentOpenSingleFileData.CTToString();
             Eventer.OnScenarioFileLoaded?.Invoke(data);

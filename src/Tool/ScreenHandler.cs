@@ -42,6 +42,11 @@ namespace Tool
             Eventer.OnToggleFullScreen += OnToggleFullScreen;
         }
 
+        private void OnDestroy()
+        {
+            Eventer.OnToggleFullScreen -= OnToggleFullScreen;
+        }
+
         private void Start()
         {
             // Includes inactive objects so hidden toggle buttons are still wired up.
