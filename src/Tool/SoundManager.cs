@@ -30,16 +30,19 @@ namespace Tool
             // The voice source plays each line once and stays silent until a phrase starts.
             sourceVoice.loop = false;
             sourceVoice.playOnAwake = false;
+        }
+
+        /// <summary>
+        /// Handlers are added on enable and removed on disable, so re-enabling the object
+        /// subscribes them again.
+        /// </summary>
+        void OnEnable()
+        {
             Eventer.OnPhraseStarted += PlayVoice;
             Eventer.OnPhraseEnded += OnPhraseEnded;
             Eventer.OnDialogueStop += StopVoice;
         }
 
-
-        /// <summary>
-        /// Unsubscribes here, while subscribing happens in Start, so re-enabling the object does
-        /// not reattach the handlers.
-        /// </summary>
         void OnDisable()
         {
             Eventer.OnPhraseStarted -= PlayVoice;

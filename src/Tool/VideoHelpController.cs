@@ -40,6 +40,10 @@ namespace Tool
             videoplayer.loopPointReached += Videoplayer_loopPointReached;
 
             SetupVideoSource();
+        }
+
+        private void OnEnable()
+        {
             Eventer.OnLanguageChanged += OnLanguageChanged;
         }
 
@@ -141,8 +145,7 @@ namespace Tool
 
         private void OnDisable()
         {
-            // Unsubscribed on disable but subscribed only in Start, so after the object is
-            // re-enabled it no longer follows language changes.
+            // Subscribed again on enable, so a re-enabled object still follows language changes.
             Eventer.OnLanguageChanged -= OnLanguageChanged;
         }
 

@@ -264,7 +264,8 @@ namespace UnityEngine
 
         private static void Propagate(GameObject go, bool active)
         {
-            if (!go.activeSelf)
+            // An object off by its own flag has nothing awake to sleep, and stays asleep on waking.
+            if (active && !go.activeSelf)
             {
                 return;
             }
