@@ -45,8 +45,9 @@ public class jDialogue
 
     /// <summary>
     /// Removes the node with this ID. The other nodes keep their IDs: the only caller
-    /// (ToolDialogueCreation.JustDeleteNode) leaves the phrases' node lists and its tabs as they
-    /// are, so shifting here would point them at the wrong nodes; the gap is filled again by
+    /// (ToolDialogueCreation.JustDeleteNode) drops only this ID from the phrases' node lists and
+    /// leaves the other tabs as they are, so shifting here would point them at the wrong nodes;
+    /// the gap is filled again by
     /// GetFirstAvailableNodeID. The tool flow (DialoguePhrasesCreation.JustDeleteNode) does not
     /// call this: it shifts phrases and nodes itself and hands the renumbered list back.
     /// </summary>
