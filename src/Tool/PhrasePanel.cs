@@ -183,12 +183,12 @@ namespace Tool
 
             // The name and the camera follow the page only when items exist; on an empty list
             // (a draft loaded before any kids were chosen) only currPage is kept.
-            if (kidItemClasses.Count > 0)
-                SetKidName(kidItemClasses[page].data.character_name);
-
             currPage = page;
             if (kidItemClasses.Count > 0)
+            {
+                SetKidName(kidItemClasses[page].data.character_name);
                 CharactersController.Instance.MoveCameraToKid(kidItemClasses[page].data.ID);
+            }
         }
 
         private void ShowPanelAsNew()
