@@ -611,11 +611,11 @@ public class ToolDialogueCreation : MonoBehaviour
         // ToTitleCase uses en-US rules and capitalises each word, so "anna maria" becomes "Anna
         // Maria". Words already in full capitals are left unchanged.
         TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
-        string romanianResult = myTI.ToTitleCase(copy);
+        string titleCaseName = myTI.ToTitleCase(copy);
         if (capitalizeFistLetterOfName)
         {
-            kidName = romanianResult;
-            inputNames[visualPositionIndex].text = romanianResult;
+            kidName = titleCaseName;
+            inputNames[visualPositionIndex].text = titleCaseName;
         }
 
         // The index check runs after the field was already written, so it only stops the name from
