@@ -889,8 +889,8 @@ public class ToolDialogueCreation : MonoBehaviour
                 out List<int> characterPositions);
             if (currentDialogue.HasCustomNames)
             {
-                kidNames = currentDialogue.GetNamesPositionOrdered(out List<int> positionsOrder,
-                    out List<int> customSkinOrder);
+                kidNames = currentDialogue.GetNamesPositionOrdered(out List<int> customSkinOrder,
+                    out List<int> positionsOrder);
             }
             else
             {
