@@ -800,18 +800,18 @@ public class ToolDialogueCreation : MonoBehaviour
         // A field containing only whitespace counts as having no name.
         int numberOfKidsWithText = kidslist.FindAll(b => !string.IsNullOrWhiteSpace(b.text)).Count;
 
-        List<string> repeatedNames = new List<string>();
+        List<string> distinctNames = new List<string>();
         // Duplicate names are detected by collecting distinct texts. Any duplicate makes the
         // distinct count smaller than the number of fields.
         foreach (var kidName in kidslist)
         {
-            if (!repeatedNames.Contains(kidName.text))
+            if (!distinctNames.Contains(kidName.text))
             {
-                repeatedNames.Add(kidName.text);
+                distinctNames.Add(kidName.text);
             }
         }
 
-        if (repeatedNames.Count < kidslist.Count)
+        if (distinctNames.Count < kidslist.Count)
         {
             ToolWarningPanel.Instance.ShowError(GetWarningText(Warnings.KidsHasCommonName), null, JustCancelWarning);
             return;
