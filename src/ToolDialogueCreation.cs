@@ -1819,8 +1819,8 @@ public class ToolDialogueCreation : MonoBehaviour
 
         if (_atakes.Count <= 0)
         {
-            string atakaContent = string.Format(GetWarningText(Warnings.PreviewUnavailable), currentDialogueNodeIndex);
-            ToolWarningPanel.Instance.ShowError(atakaContent, null, JustCancelWarning);
+            string msg = string.Format(GetWarningText(Warnings.PreviewUnavailable), currentDialogueNodeIndex);
+            ToolWarningPanel.Instance.ShowError(msg, null, JustCancelWarning);
             return;
         }
 
