@@ -607,11 +607,10 @@ public class ToolDialogueCreation : MonoBehaviour
     void ApplyCustomKidName(int visualPositionIndex)
     {
         var kidName = inputNames[visualPositionIndex].text;
-        string copy = kidName;
         // ToTitleCase uses en-US rules and capitalises each word, so "anna maria" becomes "Anna
         // Maria". Words already in full capitals are left unchanged.
         TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
-        string titleCaseName = myTI.ToTitleCase(copy);
+        string titleCaseName = myTI.ToTitleCase(kidName);
         if (capitalizeFistLetterOfName)
         {
             kidName = titleCaseName;
@@ -1480,7 +1479,6 @@ public class ToolDialogueCreation : MonoBehaviour
     void CreateAtakaItem(jAtaka _ataka)
     {
         var kidNow = dropdownCharacters.value;
-        var kidId = kidNow;
 
         Transform parent = IsStoryView ? commonContainer : GetKidAtakesContainer(kidNow);
 
@@ -1521,7 +1519,7 @@ public class ToolDialogueCreation : MonoBehaviour
             {
                 int kidCounter = i;
 
-                if (kidCounter != kidId)
+                if (kidCounter != kidNow)
                 {
                     parent = GetKidAtakesContainer(kidCounter);
 
@@ -1855,9 +1853,8 @@ public class ToolDialogueCreation : MonoBehaviour
     {
         atakesPreview.Clear();
 
-        int nodeID = currentDialogueNodeIndex;
         // The preview plays only the phrases of the current node, in the list's ID order.
-        atakesPreview = atakes.FindAll(b => b.dialogue_node_ids.Contains(nodeID));
+        atakesPreview = atakes.FindAll(b => b.dialogue_node_ids.Contains(currentDialogueNodeIndex));
 
         atakesPreview = atakesPreview.Distinct().ToList();
         // -1 means nothing has been played yet. The first Next moves to index 0.
