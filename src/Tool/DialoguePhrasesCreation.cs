@@ -308,21 +308,21 @@ namespace Tool
 
             // With no lines to preview, the scene images are dimmed and both the playback controls
             // and the save button are disabled.
-            bool blockScreens = atakesPreview.Count > 0;
-            sceneImage.CrossFadeAlpha(blockScreens ? 1 : 0.3f, 0.1f, true);
-            camPreviewImage.CrossFadeAlpha(blockScreens ? 1 : 0.5f, 0.1f, true);
+            bool hasPreviewLines = atakesPreview.Count > 0;
+            sceneImage.CrossFadeAlpha(hasPreviewLines ? 1 : 0.3f, 0.1f, true);
+            camPreviewImage.CrossFadeAlpha(hasPreviewLines ? 1 : 0.5f, 0.1f, true);
             
-            if (blockScreens) btnFullScreen.Show(); else btnFullScreen.Hide();
+            if (hasPreviewLines) btnFullScreen.Show(); else btnFullScreen.Hide();
 
-            buttonsContainer.SetActive(blockScreens);
-            btnSaveDialogue.interactable = blockScreens;
-            txtSaveLabel.color = blockScreens ? colSaveOn : colSaveOff ;
-            iconSave.color = blockScreens ?  Color.white : new Color(1, 1, 1, 0.3f);
+            buttonsContainer.SetActive(hasPreviewLines);
+            btnSaveDialogue.interactable = hasPreviewLines;
+            txtSaveLabel.color = hasPreviewLines ? colSaveOn : colSaveOff ;
+            iconSave.color = hasPreviewLines ?  Color.white : new Color(1, 1, 1, 0.3f);
 
-            blockScreens = atakesPreview.Count > 0;
+            hasPreviewLines = atakesPreview.Count > 0;
             // The first add-alternative button appears only while the main node is the only node.
             // It is clickable only when at least two lines exist.
-            tabsAddAlternatives[0].gameObject.SetActive(blockScreens  && !(createdNodes.Count > 1));
+            tabsAddAlternatives[0].gameObject.SetActive(hasPreviewLines  && !(createdNodes.Count > 1));
             tabsAddAlternatives[0].interactable = atakesPreview.Count > 1;
 
             tabBackground.sprite = phraseItems.Count > 0 ? sprTabWithPhrases : sprTabNoPhrases;
