@@ -625,10 +625,9 @@ namespace Tool
             for (int i = 0; i < tabDialogueButtons.Count; i++)
             {
                 // Each tab is bound to a node whose ID equals its position in the list.
-                int index = i;
                 var node = new jDialogueNode()
                 {
-                    ID = index,
+                    ID = i,
                     Type = EnumsHolder.DialogueNodeType.ALTERNATIVE
                 };
 
