@@ -78,13 +78,13 @@ namespace Tool
 
         }
 
-        void OnDropLookSelected(string animKey, int indx)
+        void OnDropLookSelected(string key, int indx)
         {
             foreach (TextMeshProUGUI label in dropLookSelectedLabels)
             {
                 // Shows the raw text because look entries are already localized terms or character
                 // names.
-                label.text = animKey;
+                label.text = key;
             }
 
             CloseDrop();
