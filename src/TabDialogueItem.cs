@@ -52,7 +52,7 @@ public class TabDialogueItem : MonoBehaviour
 	private void SetupTab(jDialogueNode node)
 	{
 		isAlternative = node.Type == EnumsHolder.DialogueNodeType.ALTERNATIVE;
-		if ((bool)tabBorder)
+		if (tabBorder)
 		{
 			tabBorder.color = (isAlternative ? colorAlternative : colorBasic);
 		}
@@ -60,7 +60,7 @@ public class TabDialogueItem : MonoBehaviour
 		// selection event twice per click.
 		btnTab.onClick.AddListener(OnTabClicked);
 		string alphabetChar = GetAlphabetChar(node.ID);
-		if ((bool)textTab)
+		if (textTab)
 		{
 			textTab.text = alphabetChar;
 		}
@@ -130,7 +130,7 @@ public class TabDialogueItem : MonoBehaviour
 		}
 		GetAlphabet();
 		string alphabetChar = GetAlphabetChar(dialogueNode.ID);
-		if ((bool)textTab)
+		if (textTab)
 		{
 			textTab.text = alphabetChar;
 		}
@@ -153,11 +153,11 @@ public class TabDialogueItem : MonoBehaviour
 	public void SetTabActive()
 	{
 		isAlternative = dialogueNode.Type == EnumsHolder.DialogueNodeType.ALTERNATIVE;
-		if ((bool)tabBorder)
+		if (tabBorder)
 		{
 			tabBorder.color = (isAlternative ? colorAlternative : colorBasic);
 		}
-		if ((bool)textTab)
+		if (textTab)
 		{
 			textTab.color = colorActive;
 		}
@@ -165,11 +165,11 @@ public class TabDialogueItem : MonoBehaviour
 
 	public void SetTabInactive()
 	{
-		if ((bool)tabBorder)
+		if (tabBorder)
 		{
 			tabBorder.color = colorInactive;
 		}
-		if ((bool)textTab)
+		if (textTab)
 		{
 			textTab.color = colorInactive;
 		}
