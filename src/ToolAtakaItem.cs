@@ -168,9 +168,7 @@ public class ToolAtakaItem : MonoBehaviour
 					jCharacterPosition char_pos = tempID < list.Count ? list[tempID] : null;
 					if (char_pos != null)
 					{
-						int characterID = char_pos.character_id;
-						string characterName = char_pos.character_name;
-						lookText.text = LocalizationManager.Instance.GetTermText(Terms.LookDirection.ToString()) + ": " + characterName;
+						lookText.text = LocalizationManager.Instance.GetTermText(Terms.LookDirection.ToString()) + ": " + char_pos.character_name;
 					}
 					else
 					{
