@@ -137,8 +137,8 @@ public class ToolMenuManager : MonoBehaviour
                     // Init destroys the item itself when its key is missing, and reports false
                     // when the data does not parse, so only usable items are tracked for later
                     // cleanup.
-                    toolScenarioItem.Init(savedScenarios[i], out bool addBoolean);
-                    if (addBoolean) toolScenarioItems.Add(toolScenarioItem);
+                    toolScenarioItem.Init(savedScenarios[i], out bool isValid);
+                    if (isValid) toolScenarioItems.Add(toolScenarioItem);
                 }
             }
         }

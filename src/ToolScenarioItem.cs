@@ -20,13 +20,13 @@ public class ToolScenarioItem : MonoBehaviour
 
     private Scenario scenario;
     /// <summary>
-    /// callback is true only when the stored JSON parses with a scenarioID; a missing key destroys
+    /// isValid is true only when the stored JSON parses with a scenarioID; a missing key destroys
     /// this item.
     /// </summary>
-    public void Init(string scenario_id, out bool callback)
+    public void Init(string scenario_id, out bool isValid)
     {
         scenarioID = scenario_id;
-        callback = false;
+        isValid = false;
         if (PlayerPrefs.HasKey(scenario_id))
         {
             string theData = PlayerPrefs.GetString(scenario_id);
@@ -47,7 +47,7 @@ public class ToolScenarioItem : MonoBehaviour
                 btnSelect.onClick.AddListener(LoadScenario);
                 btnDelete.onClick.AddListener(DeleteScenario);
 
-                callback = true;
+                isValid = true;
             }
         }
         else
