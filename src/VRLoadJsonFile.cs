@@ -101,10 +101,10 @@ public class VRLoadJsonFile : MonoBehaviour
         {
             string jsonStr = File.ReadAllText(iFilePath);
 
-            Scenario iTest;
+            Scenario iScenario;
             try
             {
-                iTest = JsonUtility.FromJson<Scenario>(jsonStr);
+                iScenario = JsonUtility.FromJson<Scenario>(jsonStr);
             }
             catch (System.ArgumentException)
             {
@@ -112,10 +112,10 @@ public class VRLoadJsonFile : MonoBehaviour
                 continue;
             }
 
-            if (iTest != null)
+            if (iScenario != null)
             {
                 // Files without a scenario ID get no list item.
-                if (!string.IsNullOrWhiteSpace(iTest.scenarioID))
+                if (!string.IsNullOrWhiteSpace(iScenario.scenarioID))
                 {
                     ScenarioItemRuntime theObject =
                         Instantiate(scenarioItemPrefab, scenarioItemsParent)
@@ -125,11 +125,11 @@ public class VRLoadJsonFile : MonoBehaviour
                     // Scene ids 1 to 5 map to texture indices 0 to 4, so scene 3 uses
                     // sceneTextures[2]. Id 0 gives -1: the item is still spawned but Init is not
                     // called. An id above sceneTextures.Count throws.
-                    int _sceneId = iTest.scene.GetSceneID() - 1;
+                    int _sceneId = iScenario.scene.GetSceneID() - 1;
 
                     if (_sceneId >= 0)
                     {
-                        theObject.Init(iTest, sceneTextures[_sceneId]);
+                        theObject.Init(iScenario, sceneTextures[_sceneId]);
                     }
                 }
             }
