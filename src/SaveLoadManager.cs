@@ -81,36 +81,36 @@ public class SaveLoadManager : MonoBehaviour
 		SaveData(localPath, text, callback);
 	}
 
-	public void SaveData(string tempPath, string dataToSave, Action<bool, string> callback)
+	public void SaveData(string localPath, string dataToSave, Action<bool, string> callback)
 	{
 		byte[] bytes = Encoding.UTF8.GetBytes(dataToSave);
 		// This check runs outside the try block, so an error creating the directory reaches the
 		// caller instead of the callback.
-		if (!Directory.Exists(Path.GetDirectoryName(tempPath)))
+		if (!Directory.Exists(Path.GetDirectoryName(localPath)))
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(tempPath));
+			Directory.CreateDirectory(Path.GetDirectoryName(localPath));
 		}
 		try
 		{
-			File.WriteAllBytes(tempPath, bytes);
+			File.WriteAllBytes(localPath, bytes);
 			if (Application.isEditor)
 			{
-				Debug.Log("Saved to: " + tempPath.Replace("/", "\\"));
+				Debug.Log("Saved to: " + localPath.Replace("/", "\\"));
 			}
 			// Remembers the folder of the last successful save.
-			PlayerPrefs.SetString("path", Path.GetDirectoryName(tempPath));
+			PlayerPrefs.SetString("path", Path.GetDirectoryName(localPath));
 		}
 		catch (Exception ex)
 		{
 			if (Application.isEditor)
 			{
-				Debug.LogWarning("Failed To save to: " + tempPath.Replace("/", "\\"));
+				Debug.LogWarning("Failed To save to: " + localPath.Replace("/", "\\"));
 				Debug.LogWarning("Error: " + ex.Message);
 			}
 			callback(false, ex.Message);
 			return;
 		}
 		// The callback runs once, outside the try, so its own exception is not taken for a failed save.
-		callback(true, "Saved to: " + tempPath.Replace("/", "\\"));
+		callback(true, "Saved to: " + localPath.Replace("/", "\\"));
 	}
 }
