@@ -145,9 +145,9 @@ public class ToolAtakaItem : MonoBehaviour
 			}
 			else
 			{
-				int tempID = _ataka.lookAtTargetId - 2;
+				int index = _ataka.lookAtTargetId - 2;
 				// Returning here also skips the first-time setup below.
-				if (tempID < 0)
+				if (index < 0)
 					return;
 				
 				Scenario scenario = ToolScenarioCreationHolder.Instance.GetCurrentScenario;
@@ -165,7 +165,7 @@ public class ToolAtakaItem : MonoBehaviour
 
 
 					// A target past the position list finds no position.
-					jCharacterPosition char_pos = tempID < list.Count ? list[tempID] : null;
+					jCharacterPosition char_pos = index < list.Count ? list[index] : null;
 					if (char_pos != null)
 					{
 						lookText.text = LocalizationManager.Instance.GetTermText(Terms.LookDirection.ToString()) + ": " + char_pos.character_name;
