@@ -328,7 +328,7 @@ public class Character : MonoBehaviour
             }
 
         targetToLook = lookTarget;
-        Vector3 lookPos = m_transform.localEulerAngles;
+        Vector3 currentRot = m_transform.localEulerAngles;
 
         Vector3 dir = (lookTarget.position - m_transform.position).normalized;
         targetRotation = Quaternion.LookRotation(dir);
@@ -338,7 +338,7 @@ public class Character : MonoBehaviour
         targetRotation.z = 0;
 
         // The turn the short way round, in degrees between -180 and 180; below 0 is a turn left.
-        float rotAngle = Mathf.DeltaAngle(lookPos.y, targetRotation.eulerAngles.y);
+        float rotAngle = Mathf.DeltaAngle(currentRot.y, targetRotation.eulerAngles.y);
         float rotAmount = Mathf.Abs(rotAngle);
         if (rotAngle < 0)
         {
