@@ -67,10 +67,10 @@ namespace Tool
 
             CancelInvoke(nameof(CreateButtons));
             CreateButtons();
-            var selectedKids = ToolScenarioCreationHolder.Instance.GetScenarioCharacterDatas();
-            if(selectedKids.Count > 0)
+            var savedKids = ToolScenarioCreationHolder.Instance.GetScenarioCharacterDatas();
+            if(savedKids.Count > 0)
             {
-                foreach (var item in selectedKids)
+                foreach (var item in savedKids)
                 {
                     // Saved characters with no matching button are skipped silently. The result
                     // can therefore hold fewer than the saved count.
