@@ -230,14 +230,14 @@ namespace Tool
             }
             templateDialogueItems.Clear();
 
-            foreach (string data in savedScenarios)
+            foreach (string key in savedScenarios)
             {
-                if (!data.IsNull())
+                if (!key.IsNull())
                 {
                     Transform trItem = Instantiate(prefabTemplateItem, containerTempSaveds);
                     // false is the second argument to Setup; what it means is decided by
                     // TemplateDialogueItem.
-                    trItem.GetComponent<TemplateDialogueItem>().Setup(PlayerPrefs.GetString(data), false);
+                    trItem.GetComponent<TemplateDialogueItem>().Setup(PlayerPrefs.GetString(key), false);
                     if (!templateDialogueItems.Contains(trItem))
                     {
                         templateDialogueItems.Add(trItem);
